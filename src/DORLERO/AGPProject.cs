@@ -2676,7 +2676,7 @@ namespace DORLERO
                 if (type2.ToLowerInvariant() == type.ToLowerInvariant() && code2.ToLowerInvariant() == code.ToLowerInvariant() &&
                     name2.ToLowerInvariant() == name.ToLowerInvariant() && SameScriptCtrlID(id2, id) && L12 == L1 && L22 == L2)
                 {
-                    m_curMdSeq = S.Seq;
+                    m_curScriptSeq = S.Seq;
                     return S;
                 }
             }

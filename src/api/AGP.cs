@@ -404,6 +404,13 @@ public partial class AGP {
 				c.ChartSeq = i;
 			}
 
+			// Dashboard items
+			i = 0;
+			foreach (AGPDashboard d in t._DashboardItems) {
+				i++; // Start from 1
+				d.Seq = i;
+			}
+
 			// Fields
 			int iSeq = 0;
 			foreach (var fld in t._Fields) {

@@ -160,7 +160,7 @@ namespace DORLERO
 			return QuoteS + Name.Replace(QuoteE, QuoteE + QuoteE) + QuoteE;
 		}
 
-		internal static string strfieldName(string str, string pfx)
+		internal static string strfieldName(string str, string pfx = "")
 		{
 			string result = string.Empty;
 			string letters = string.Empty;
@@ -213,7 +213,7 @@ namespace DORLERO
 			return "$" + v;
 		}
 
-		internal static string doublequote(string str, int cnt)
+		internal static string doublequote(string str, int cnt = 0)
 		{
 			string text = string.IsNullOrEmpty(str) ? string.Empty : str.Trim();
 			bool done = false;
@@ -238,7 +238,7 @@ namespace DORLERO
 			return text.Replace("\"\"", "\"");
 		}
 
-		internal static List<string> ContentString(string sSrc, string sIndent)
+		internal static List<string> ContentString(string sSrc, string sIndent = "")
 		{
 			int maxLength = 512;
 			sSrc = sSrc.Replace("\r\n", "\n");

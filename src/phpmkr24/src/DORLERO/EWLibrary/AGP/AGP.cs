@@ -546,7 +546,7 @@ namespace DORLERO
                             // Validate field select multiple option
                             if (fld.FldSelectMultiple)
                             {
-                                if (AGPVars.GetFieldType(fld.FldType) != AGPVarsFieldType.String)
+                                if (AGPVars.GetFieldType(fld.FldType) != EwBuildVars.FieldType.ftString)
                                     fld.FldSelectMultiple = false;
                             }
 

@@ -625,4 +625,221 @@ namespace DORLERO
             }
         }
     }
+
+    [System.Serializable]
+    public class AGPExtension
+    {
+        string _Name = string.Empty;
+
+        /// <summary>
+        /// Extension Name
+        /// </summary>
+        [XmlAttribute("Name")]
+        public string Name
+        {
+            get { return _Name; }
+            set { AGPVars.IsDirty = true; _Name = value ?? string.Empty; }
+        }
+
+        string _Template = string.Empty;
+
+        /// <summary>
+        /// Extension Template (package name)
+        /// </summary>
+        [XmlAttribute("Template")]
+        public string Template
+        {
+            get { return _Template; }
+            set { AGPVars.IsDirty = true; _Template = value ?? string.Empty; }
+        }
+
+        string _XmlFile = string.Empty;
+
+        /// <summary>
+        /// Extension XML file
+        /// </summary>
+        [XmlAttribute("XmlFile")]
+        public string XmlFile
+        {
+            get { return _XmlFile; }
+            set { AGPVars.IsDirty = true; _XmlFile = value ?? string.Empty; }
+        }
+
+        bool _Enabled = false;
+
+        /// <summary>
+        /// Enabled
+        /// </summary>
+        [XmlIgnore]
+        public bool Enabled
+        {
+            get { return _Enabled; }
+            set { AGPVars.IsDirty = true; _Enabled = value; }
+        }
+
+        /// <summary>
+        /// Enabled serialized property
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        [XmlAttribute("Enabled")]
+        public string Enabled_Serialized { get { return Enabled ? "1" : "0"; } set { _Enabled = common.ConvertToBoolean(value); } }
+
+        bool _IsViewTemplate = false;
+
+        /// <summary>
+        /// Custom view template extension
+        /// </summary>
+        [XmlIgnore]
+        public bool IsViewTemplate
+        {
+            get { return _IsViewTemplate; }
+            set { AGPVars.IsDirty = true; _IsViewTemplate = value; }
+        }
+
+        [Newtonsoft.Json.JsonIgnore]
+        [XmlAttribute("IsViewTemplate")]
+        [System.ComponentModel.DefaultValue("0")]
+        public string IsViewTemplate_Serialized { get { return IsViewTemplate ? "1" : "0"; } set { _IsViewTemplate = common.ConvertToBoolean(value); } }
+
+        bool _IsEditTemplate = false;
+
+        /// <summary>
+        /// Custom edit template extension
+        /// </summary>
+        [XmlIgnore]
+        public bool IsEditTemplate
+        {
+            get { return _IsEditTemplate; }
+            set { AGPVars.IsDirty = true; _IsEditTemplate = value; }
+        }
+
+        [Newtonsoft.Json.JsonIgnore]
+        [XmlAttribute("IsEditTemplate")]
+        [System.ComponentModel.DefaultValue("0")]
+        public string IsEditTemplate_Serialized { get { return IsEditTemplate ? "1" : "0"; } set { _IsEditTemplate = common.ConvertToBoolean(value); } }
+
+        /// <summary>
+        /// Sequence (renumbered on load)
+        /// </summary>
+        [XmlIgnore]
+        public int Seq { get; set; }
+
+        /// <summary>
+        /// Extension folder (run time)
+        /// </summary>
+        [XmlIgnore]
+        public string Folder { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Package validated (run time)
+        /// </summary>
+        [XmlIgnore]
+        public bool IsValidated { get; set; }
+
+        /// <summary>
+        /// Project level extension data
+        /// </summary>
+        [XmlElement("ExtProject")]
+        [System.Runtime.InteropServices.ComVisible(false)]
+        public AGPExtProj PROJ = new AGPExtProj();
+
+        [System.Runtime.InteropServices.ComVisible(false)]
+        public class AGExtProperty
+        {
+            public string Id = string.Empty;
+            public string Type = string.Empty;
+            public object Value;
+        }
+
+        [System.Runtime.InteropServices.ComVisible(false)]
+        public class AGExtProperties
+        {
+            public bool PropertyExists(List<AGExtProperty> list, string name)
+            {
+                return list != null && list.Exists(p => p.Id == name);
+            }
+
+            public object GetProperty(List<AGExtProperty> list, string name)
+            {
+                var p = list?.Find(p => p.Id == name);
+                return p != null ? common.cData(p.Value, p.Type, false) : null;
+            }
+
+            /// <summary>
+            /// Type of property: from the list, else from the extension XML file, else "String"
+            /// </summary>
+            public string GetPropertyType(List<AGExtProperty> list, string name, string extName, string xpath)
+            {
+                var p = list?.Find(p => p.Id == name);
+                if (p != null && !string.IsNullOrEmpty(p.Type))
+                    return p.Type;
+                AGPExtension ext = AGPVars.PROJ.ExtensionItem(extName);
+                if (ext != null && !string.IsNullOrEmpty(ext.XmlFile))
+                {
+                    try
+                    {
+                        XmlDocument doc = new XmlDocument();
+                        doc.Load(common.CombinePath(ext.Folder, ext.XmlFile));
+                        foreach (XmlNode node in common.SelectNodes(doc.DocumentElement, xpath))
+                        {
+                            if (common.GetNodeAtt(node, "name") == name)
+                            {
+                                string type = common.GetNodeAtt(node, "type");
+                                if (!string.IsNullOrEmpty(type))
+                                    return type;
+                                break;
+                            }
+                        }
+                    }
+                    catch
+                    {
+                        //safe to catch.
+                    }
+                }
+                return "String";
+            }
+
+            public void SetProperty(ref List<AGExtProperty> list, string name, string type, object value)
+            {
+                if (list == null)
+                    list = new List<AGExtProperty>();
+                var p = list.Find(p => p.Id == name);
+                if (p == null)
+                {
+                    p = new AGExtProperty { Id = name };
+                    list.Add(p);
+                }
+                if (!string.IsNullOrEmpty(type))
+                    p.Type = type;
+                p.Value = string.IsNullOrEmpty(p.Type) ? value : common.cData(value, p.Type, false);
+                AGPVars.IsDirty = true;
+            }
+
+            /// <summary>
+            /// Load the Attribute definitions at xpath (add missing ones, update types, keep values)
+            /// </summary>
+            public void Load(XmlNode root, string xpath, ref List<AGExtProperty> list, bool isNew)
+            {
+                if (list == null)
+                    list = new List<AGExtProperty>();
+                foreach (XmlNode node in common.SelectNodes((XmlElement)root, xpath))
+                {
+                    string name = common.GetNodeAtt(node, "name");
+                    string type = common.GetNodeAtt(node, "type");
+                    if (string.IsNullOrEmpty(type))
+                        type = "String";
+                    var p = list.Find(p => p.Id == name);
+                    if (p == null)
+                    {
+                        list.Add(new AGExtProperty { Id = name, Type = type, Value = common.cData(common.GetNodeAtt(node, "default"), type, false) });
+                    }
+                    else if (p.Type != type)
+                    {
+                        p.Type = type;
+                        p.Value = common.cData(p.Value, type, false);
+                    }
+                }
+            }
+        }
+    }
 }

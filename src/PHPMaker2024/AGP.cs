@@ -1,4 +1,5 @@
 using Ookii.Dialogs.WinForms;
+using LibGit2Sharp;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts MariaDB and PostgreSQL on loopback and creates what tests/DbMetaTests.cs uses:
-# user agp (password agp) owning database agp_test on both servers. Run as root; safe to run again.
+# user agp (password agp) owning database agp_test on both servers, and allowed to make its own agp_* databases. Run as root; safe to run again.
 set -euo pipefail
 cd /
 service mariadb start || service mysql start
@@ -11,11 +11,12 @@ mariadb -u root <<'SQL'
 CREATE DATABASE IF NOT EXISTS agp_test;
 CREATE USER IF NOT EXISTS 'agp'@'localhost' IDENTIFIED BY 'agp';
 CREATE USER IF NOT EXISTS 'agp'@'127.0.0.1' IDENTIFIED BY 'agp';
-GRANT ALL PRIVILEGES ON agp_test.* TO 'agp'@'localhost';
-GRANT ALL PRIVILEGES ON agp_test.* TO 'agp'@'127.0.0.1';
+GRANT ALL PRIVILEGES ON `agp\_%`.* TO 'agp'@'localhost';
+GRANT ALL PRIVILEGES ON `agp\_%`.* TO 'agp'@'127.0.0.1';
 FLUSH PRIVILEGES;
 SQL
 su postgres -c "psql -qAt" <<'SQL'
 SELECT 'CREATE ROLE agp LOGIN PASSWORD ''agp''' WHERE NOT EXISTS (SELECT 1 FROM pg_roles WHERE rolname = 'agp')\gexec
+ALTER ROLE agp CREATEDB;
 SELECT 'CREATE DATABASE agp_test OWNER agp' WHERE NOT EXISTS (SELECT 1 FROM pg_database WHERE datname = 'agp_test')\gexec
 SQL

@@ -5,8 +5,10 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/AGP.Tests.csproj -nologo -v q
 runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472" -name xunit.console.exe | head -1)"
+# the tests get a home of their own: Mono keeps the registry (HKCU) there, and AGP its app data and projects
+testhome="$(mktemp -d)"
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/bin/Debug/net48/AGP.Tests.dll -noshadow -parallel none "$@" | tee /tmp/agp-tests.log
+HOME="$testhome" MONO_IOMAP=all timeout 2400 xvfb-run -a mono "$runner" tests/bin/Debug/net48/AGP.Tests.dll -noshadow -parallel none "$@" | tee /tmp/agp-tests.log
 rc=${PIPESTATUS[0]}
 set -e
 # the plain closing line: "N passed, N failed"

@@ -8,9 +8,9 @@ runner="$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.
 # the tests get a home of their own: Mono keeps the registry (HKCU) there, and AGP its app data and projects
 testhome="$(mktemp -d)"
 set +e
-HOME="$testhome" MONO_IOMAP=all timeout 2400 xvfb-run -a mono "$runner" tests/bin/Debug/net48/AGP.Tests.dll -noshadow -parallel none "$@" | tee /tmp/agp-tests.log
+HOME="$testhome" MONO_IOMAP=all timeout 2400 xvfb-run -a mono "$runner" tests/bin/Debug/net48/AGP.Tests.dll -noshadow -parallel none "$@" | tee "$testhome/tests.log"
 rc=${PIPESTATUS[0]}
 set -e
 # the plain closing line: "N passed, N failed"
-awk '/Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+/ { gsub(",", ""); for (i = 1; i <= NF; i++) v[$i] = $(i+1); p = v["Total:"] - v["Failed:"] - v["Skipped:"] - v["Errors:"]; f = v["Failed:"] + v["Errors:"]; s = v["Skipped:"] } END { if (p != "") print p " passed, " f " failed, " s " skipped" }' /tmp/agp-tests.log
+awk '/Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+/ { gsub(",", ""); for (i = 1; i <= NF; i++) v[$i] = $(i+1); p = v["Total:"] - v["Failed:"] - v["Skipped:"] - v["Errors:"]; f = v["Failed:"] + v["Errors:"]; s = v["Skipped:"] } END { if (p != "") print p " passed, " f " failed, " s " skipped" }' "$testhome/tests.log"
 exit $rc

@@ -39,7 +39,9 @@ static class TestEnv
         SetReg(ProjectDefaults, "DefaultLanguageFile", "en-US");
         SetReg(ProjectDefaults, "LanguageFiles", "en-US");
         AGPVars.pdlg_show_progress = false;
-        return new AGP();
+        var agp = new AGP();
+        GC.SuppressFinalize(agp); // the host keeps its AGP: its finalizer would clear AGPVars.PROJ under a later test
+        return agp;
     }
 
     // no error set by the last job
@@ -58,7 +60,7 @@ static class TestEnv
             cmd.ExecuteNonQuery();
         }
         var agp = NewAgp();
-        agp.LoadDb("", "SQLITE", dbFile, dbFile, false, "", "", "", "", "", "", "", "", "", "utf8");
+        agp.LoadDb("shop", "SQLITE", dbFile, dbFile, false, "", "", "", "", "", "", "", "", "", "utf8");
         return agp;
     }
 }

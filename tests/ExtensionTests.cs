@@ -29,26 +29,9 @@ public class ExtensionTests
         return dir;
     }
 
-    // the host makes one AGP; its finalizer clears the shared project (AGPVars.PROJ), so earlier ones must not run it
-    static AGP Keep(AGP agp)
-    {
-        System.GC.SuppressFinalize(agp);
-        return agp;
-    }
-
-    // the SQLite file of TestEnv loaded under a database name, as the host gives one (with none, DB.DBName stays empty and DBCnt is 0)
-    static AGP WithDb()
-    {
-        Keep(TestEnv.WithSqlite(out var db));
-        var agp = Keep(TestEnv.NewAgp());
-        agp.LoadDb("shop", "SQLITE", db, db, false, "", "", "", "", "", "", "", "", "", "utf8");
-        TestEnv.Ok(agp);
-        return agp;
-    }
-
     static AGP WithExt()
     {
-        var agp = WithDb();
+        var agp = TestEnv.WithSqlite(out _);
         MakeExt(TestEnv.TempDir(), "myext");
         Assert.True(agp.AddExtension("myext", "", "myext.xml"));
         return agp;
@@ -149,7 +132,7 @@ public class ExtensionTests
         Assert.Contains("\"myext\"", text);
         Assert.Contains("\"Greeting\":\"Hi\"", text.Replace(" ", ""));
 
-        var agp2 = Keep(TestEnv.NewAgp());
+        var agp2 = TestEnv.NewAgp();
         agp2.Load(file, false);
         TestEnv.Ok(agp2);
         Assert.Equal("Hi", agp2.GetExtProjAtt("myext", "Greeting"));
@@ -160,7 +143,7 @@ public class ExtensionTests
     [Fact]
     public void ASecondExtensionOfTheSameTypeIsDisabledAtGeneration()
     {
-        var agp = WithDb();
+        var agp = TestEnv.WithSqlite(out _);
         var root = TestEnv.TempDir();
         MakeExt(root, "first");
         MakeExt(root, "second");

@@ -28,7 +28,7 @@ namespace DORLERO
         public void SetProperty(string name, JValue v)
         {
             AGPVars.IsDirty = true;
-            if (v == null)
+            if (v == null || v.Type == JTokenType.Null)
                 Values.Remove(name);
             else
                 Values[name] = v;

@@ -5,20 +5,7 @@ using Xunit;
 
 public class ModelTests
 {
-    // The host keeps one AGP for its lifetime; ~AGP() clears AGPVars.PROJ, so tests let the finalizers of
-    // earlier AGPs run first and keep their own from running while the project is in use.
-    static AGP Keep(AGP agp)
-    {
-        GC.SuppressFinalize(agp);
-        return agp;
-    }
-
-    static AGP Shop()
-    {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-        return Keep(TestEnv.WithSqlite(out _));
-    }
+    static AGP Shop() => TestEnv.WithSqlite(out _);
 
     // Save the project and load it into a new AGP, as the host reopens it
     static AGP Reopen(AGP agp)
@@ -26,7 +13,7 @@ public class ModelTests
         var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.Ok(agp);
-        var agp2 = Keep(TestEnv.NewAgp());
+        var agp2 = TestEnv.NewAgp();
         agp2.Load(file, false);
         TestEnv.Ok(agp2);
         return agp2;

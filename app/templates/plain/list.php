@@ -1,0 +1,1 @@
+<html><body><h1><!--##=TABLE.TblCaption##--></h1></body></html>

@@ -8,25 +8,10 @@ public class GenerationTests
 {
     static readonly string Plain = Path.Combine(TestEnv.App, "templates", "plain");
 
-    // An AGP's destructor nulls AGPVars.PROJ, which the next AGP shares (the host makes only one): let earlier ones
-    // go before a new one is made, and keep ours from doing it to the next.
-    static AGP Keep(AGP agp)
-    {
-        GC.SuppressFinalize(agp);
-        return agp;
-    }
-
-    static void DropOldAgp()
-    {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-    }
-
     // the sample project on SQLite, named, with a destination and a template
     static AGP Shop(string template)
     {
-        DropOldAgp();
-        var agp = Keep(TestEnv.WithSqlite(out _));
+        var agp = TestEnv.WithSqlite(out _);
         agp.Project.ProjName = "shop";
         agp.Project.Destination = TestEnv.TempDir();
         agp.Project.Template = template;
@@ -82,7 +67,7 @@ public class GenerationTests
         TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", Plain);
         try
         {
-            agp = Keep(TestEnv.NewAgp());
+            agp = TestEnv.NewAgp();
             agp.Load(file, false);
             string json = agp.GenScript();
             TestEnv.Ok(agp);

@@ -11,12 +11,7 @@ using Xunit;
 // Project versioning (registry UseProjectVersioning): Save commits, the host lists, resets, pushes, fetches and pulls.
 public class GitTests : IDisposable
 {
-    public GitTests()
-    {
-        TestEnv.SetReg(TestEnv.General, "UseProjectVersioning", "1");
-        GC.Collect(); // an earlier AGP's finalizer empties the shared project (AGPVars.PROJ): let it run before this test's AGP
-        GC.WaitForPendingFinalizers();
-    }
+    public GitTests() => TestEnv.SetReg(TestEnv.General, "UseProjectVersioning", "1");
     public void Dispose() => TestEnv.SetReg(TestEnv.General, "UseProjectVersioning", "0");
 
     // a project saved twice with a change between; remote: the project's remote URL (set before the first save)

@@ -809,8 +809,8 @@ namespace DORLERO
                         valLc.StartsWith("localtime") || valLc.StartsWith("localtimestamp") || valLc.StartsWith("now()") || valLc.StartsWith("timeofday()"))) {
                     return "";
                 } else if (valLc.Contains("::")) {
-                    valLc = valLc.Substring(0, valLc.IndexOf("::")); // Remove trailing type casting
-                    if (valLc == "null") valLc = "";
+                    valLc = val.Substring(0, valLc.IndexOf("::")); // Remove trailing type casting
+                    if (valLc.ToLower() == "null") valLc = "";
                     else if (valLc.StartsWith("(") && valLc.EndsWith(")")) valLc = valLc.Substring(1, valLc.Length - 2);
                     return valLc;
                 } else {

@@ -644,7 +644,7 @@ namespace DORLERO
                     // Set the current database for Utility
                     if (bLoadSingleTable || bAllTables || string.IsNullOrEmpty(DBType))
                     {
-                        DBName = sDbName;
+                        DBName = string.IsNullOrEmpty(sDbName) ? DBName : sDbName; // keep the project name AGP.LoadDb set (SQLite, Access)
                         DBType = sDbType;
                         if (sDbType?.ToLowerInvariant() == "access" || sDbType?.ToLowerInvariant() == "sqlite")
                         {

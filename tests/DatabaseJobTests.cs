@@ -40,20 +40,9 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
 {
     const string ViewSql = "SELECT orders.id, customers.name AS customer, orders.amount, customers.city FROM orders JOIN customers ON customers.id = orders.customer_id";
 
-    // ~AGP() clears AGPVars.PROJ: let the AGPs of earlier tests go before the next one sets it
-    static void Settle()
-    {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-    }
-    static AGP NewAgp()
-    {
-        Settle();
-        return TestEnv.NewAgp();
-    }
     static AGP MySql(bool dynamic = false)
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.Project.DynamicLoadDB = dynamic;
         agp.LoadDb("agp_i10", "MySQL", "", "", false, "", "", "127.0.0.1", "3306", "agp", "agp", "", "", "", "utf8");
         return agp;
@@ -64,7 +53,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
     [Fact]
     public void ConnectLoadAndUnloadDatabase()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         var names = agp.LoadDatabaseNames("MySQL", "127.0.0.1", "3306", "agp", "agp", "", "", "", "utf8");
         TestEnv.Ok(agp);
         Assert.Contains("agp_i10", names.Split(','));
@@ -90,7 +79,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
     [Fact]
     public void PostgreSqlLoadDbAndCustomView()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.LoadDb("agp_i10", "PostgreSQL", "", "", false, "", "", "127.0.0.1", "5432", "agp", "agp", "", "", "", "utf8");
         TestEnv.Ok(agp);
         Assert.Equal(new[] { "customer_id", "amount", "ordered" }, Fields(agp, "orders").Skip(1));
@@ -315,7 +304,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         agp.Save(file);
         TestEnv.Ok(agp);
 
-        var agp2 = NewAgp();
+        var agp2 = TestEnv.NewAgp();
         agp2.Load(file, false);
         TestEnv.Ok(agp2);
         Assert.Equal(new[] { "big_orders", "customers", "link_customers", "order_list", "orders", "sales" }, agp2.Project.DB._Tables.Select(t => t.TblName).OrderBy(n => n));
@@ -336,7 +325,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
     [Fact]
     public void SqliteFileCustomViewFieldAndTable()
     {
-        Settle();
+        
         var agp = TestEnv.WithSqlite(out _);
         Assert.Equal(1, agp.DBCnt);
         agp.LoadCustomView("order_list", "SELECT orders.id, customers.name AS customer FROM orders JOIN customers ON customers.id = orders.customer_id", false);

@@ -9,21 +9,13 @@ using Xunit;
 // example/sample.pmp opened, saved and exported, menus, and the errors of a bad project file.
 public class StartTests
 {
-    // one AGP per process, as in the host: ~AGP() clears the project of every AGP (AGPVars.PROJ), so none is finalized here
-    static AGP Keep(AGP agp)
-    {
-        System.GC.SuppressFinalize(agp);
-        return agp;
-    }
-    static AGP NewAgp() => Keep(TestEnv.NewAgp());
-
     // a copy of the shipped sample, opened as the host opens it
     static AGP OpenSample(out string file)
     {
         file = Path.Combine(TestEnv.TempDir(), "sample.pmp");
         File.Copy(Path.Combine(TestEnv.Root, "example", "sample.pmp"), file);
         TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", Path.Combine(TestEnv.App, "templates", "plain"));
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.Load(file, false);
         TestEnv.Ok(agp);
         return agp;
@@ -34,12 +26,13 @@ public class StartTests
     {
         Registry.CurrentUser.DeleteSubKeyTree(@"Software\PHPMaker", false);
         AGPVars.pdlg_show_progress = false;
-        var agp = Keep(new AGP()); // no install path: no data files
+        var agp = new AGP(); // no install path: no data files
+        System.GC.SuppressFinalize(agp);
         Assert.False(agp.ProjInit);
         Assert.Equal(0, agp.Project.Keyword.Count);
         Assert.Equal("", agp.GetV("ThemeFormGroupMarginBottom"));
         Assert.NotEmpty((string)agp.GetV("AesEncryptionKey"));
-        agp = NewAgp(); // settings, keyword file and project defaults from app/ and the registry
+        agp = TestEnv.NewAgp(); // settings, keyword file and project defaults from app/ and the registry
         Assert.True(agp.Project.Keyword.IsKeyword("class", "PHP"));
         Assert.Equal("15", agp.GetV("ThemeFormGroupMarginBottom"));
         Assert.Equal("en-US", agp.Project.DefaultLanguageFile);
@@ -48,7 +41,7 @@ public class StartTests
     [Fact]
     public void AddsAndDeletesProject()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.AddProj("shop");
         Assert.Equal("shop", agp.Project.ProjName);
         Assert.Equal("None", agp.Project.SecType);
@@ -60,7 +53,7 @@ public class StartTests
     [Fact]
     public void SavesAndLoadsDefaults()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.Project.DefaultLanguageFile = "fr-FR";
         agp.SaveDefault();
         Assert.Equal("fr-FR", agp.ReadRegValue("HKCU", TestEnv.ProjectDefaults, "DefaultLanguageFile"));
@@ -72,7 +65,7 @@ public class StartTests
     [Fact]
     public void GetsAndSetsProjectSettings()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         Assert.True(agp.SetV("PagerStyle", "3")); // a project property
         Assert.Equal(3, agp.GetV("PagerStyle"));
         Assert.False(agp.SetV("PagerStyle", "x"));
@@ -85,7 +78,7 @@ public class StartTests
     [Fact]
     public void Utilities()
     {
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         Assert.Equal("OrderItems", agp.PascalCase("order_items"));
         Assert.Equal("orderItems", agp.CamelCase("order_items"));
         Assert.Contains("STARTS WITH", agp.FldSrchOprs(202)); // string
@@ -96,12 +89,12 @@ public class StartTests
     [Fact]
     public void OpenSaveRoundTrip() // the host's second job: a database into a new project, saved
     {
-        var agp = Keep(TestEnv.WithSqlite(out var db));
+        var agp = TestEnv.WithSqlite(out var db);
         TestEnv.Ok(agp);
         var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.Ok(agp);
-        var agp2 = NewAgp();
+        var agp2 = TestEnv.NewAgp();
         agp2.Load(file, false);
         TestEnv.Ok(agp2);
         Assert.Equal(2, agp2.Project.DB._Tables.Count);
@@ -121,7 +114,7 @@ public class StartTests
         agp.Save(file);
         TestEnv.Ok(agp);
         Assert.False(agp.IsDirty());
-        var agp2 = NewAgp();
+        var agp2 = TestEnv.NewAgp();
         agp2.Load(file, false);
         TestEnv.Ok(agp2);
         Assert.False(agp2.IsDirty());
@@ -168,12 +161,12 @@ public class StartTests
     public void BadProjectFileGivesProjErr()
     {
         var dir = TestEnv.TempDir();
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.Load(Path.Combine(dir, "missing.pmp"), false);
         Assert.StartsWith(" Message: There is an error in XML document", agp.ProjErr);
         Assert.Contains("FileNotFoundException", agp.ProjErr);
         File.WriteAllText(Path.Combine(dir, "notes.pmp"), "<notes/>");
-        agp = NewAgp();
+        agp = TestEnv.NewAgp();
         agp.Load(Path.Combine(dir, "notes.pmp"), false);
         Assert.Contains("<notes xmlns=''> was not expected", agp.ProjErr);
         Assert.False(agp.ProjInit);

@@ -5,12 +5,13 @@ using Xunit;
 public class EngineTests
 {
     // customers (id primary key, name) loaded from SQLite
-    // (an AGP of an earlier test, once collected, sets AGPVars.PROJ to null in its finalizer: let that happen first)
+    // (a collected AGP sets AGPVars.PROJ to null in its finalizer: earlier ones are finalized first, ours never)
     static AGP Shop(out AGPTable tbl, out AGPField fld)
     {
         System.GC.Collect();
         System.GC.WaitForPendingFinalizers();
         var agp = TestEnv.WithSqlite(out _);
+        System.GC.SuppressFinalize(agp);
         TestEnv.Ok(agp);
         tbl = agp.Project.DB.TableItem("customers");
         fld = tbl.FieldItem("id");

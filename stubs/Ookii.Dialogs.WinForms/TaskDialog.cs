@@ -26,20 +26,23 @@ namespace Ookii.Dialogs.WinForms
                 f.FormBorderStyle = FormBorderStyle.FixedDialog;
                 f.StartPosition = FormStartPosition.CenterScreen;
                 f.MinimizeBox = f.MaximizeBox = false;
-                f.AutoSize = true;
-                f.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-                var panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
-                panel.Controls.Add(new Label { Text = MainInstruction, AutoSize = true, MaximumSize = new System.Drawing.Size(400, 0), Font = new System.Drawing.Font(f.Font.FontFamily, 11) });
-                panel.Controls.Add(new Label { Text = Content, AutoSize = true, MaximumSize = new System.Drawing.Size(400, 0) });
-                var bar = new FlowLayoutPanel { AutoSize = true };
+                // laid out by hand: the instruction, the content below it, then the buttons in a row
+                var inst = new Label { Text = MainInstruction, Font = new System.Drawing.Font(f.Font.FontFamily, 11), Location = new System.Drawing.Point(10, 10) };
+                inst.Size = inst.GetPreferredSize(new System.Drawing.Size(400, 0));
+                var content = new Label { Text = Content, Location = new System.Drawing.Point(10, inst.Bottom + 8) };
+                content.Size = content.GetPreferredSize(new System.Drawing.Size(400, 0));
+                f.Controls.Add(inst);
+                f.Controls.Add(content);
+                int x = 10;
                 foreach (TaskDialogButton b in Buttons)
                 {
-                    var btn = new Button { Text = b.Text, AutoSize = true };
+                    var btn = new Button { Text = b.Text, Location = new System.Drawing.Point(x, content.Bottom + 12) };
+                    btn.Width = System.Math.Max(75, TextRenderer.MeasureText(b.Text, btn.Font).Width + 20);
                     btn.Click += (s, e) => { result = b; f.Close(); };
-                    bar.Controls.Add(btn);
+                    f.Controls.Add(btn);
+                    x = btn.Right + 6;
                 }
-                panel.Controls.Add(bar);
-                f.Controls.Add(panel);
+                f.ClientSize = new System.Drawing.Size(System.Math.Max(420, x + 4), content.Bottom + 12 + 23 + 10);
                 f.ShowDialog();
             }
             return result;

@@ -42,9 +42,11 @@ namespace DORLERO
             Show();
         }
 
+        // End of a progress: the window goes (the next status shows it again)
         internal void HideProgress()
         {
             form.Bar.Visible = false;
+            form.Hide();
         }
 
         internal bool IsShown()

@@ -7,10 +7,7 @@ public class ConverterTests
 {
     static AGP SavedShop(out string file)
     {
-        System.GC.Collect();
-        System.GC.WaitForPendingFinalizers();
         var agp = TestEnv.WithSqlite(out _);
-        System.GC.SuppressFinalize(agp);
         file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.Ok(agp);
@@ -23,7 +20,6 @@ public class ConverterTests
         SavedShop(out var file);
         File.WriteAllText(file, File.ReadAllText(file).Replace("Version=\"" + AGPVars.ProductFullVersion + "\"", "Version=\"23.0.1\""));
         var agp = TestEnv.NewAgp();
-        System.GC.SuppressFinalize(agp);
         agp.Load(file, false);
         TestEnv.Ok(agp);
         Assert.Equal(AGPVars.ProductFullVersion, agp.Project.Version);
@@ -39,7 +35,7 @@ public class ConverterTests
         var agp = SavedShop(out var file);
         Assert.True(agp.ImportReportProj(file));
         TestEnv.Ok(agp);
-        Assert.Equal(true, agp.GetV("ImportReportProject"));
+        Assert.True(common.ConvertToBoolean(agp.GetV("ImportReportProject").ToString()));
         Assert.Equal(2, agp.Project.DB._Tables.Count);
     }
 }

@@ -5,13 +5,9 @@ using Xunit;
 public class EngineTests
 {
     // customers (id primary key, name) loaded from SQLite
-    // (a collected AGP sets AGPVars.PROJ to null in its finalizer: earlier ones are finalized first, ours never)
     static AGP Shop(out AGPTable tbl, out AGPField fld)
     {
-        System.GC.Collect();
-        System.GC.WaitForPendingFinalizers();
         var agp = TestEnv.WithSqlite(out _);
-        System.GC.SuppressFinalize(agp);
         TestEnv.Ok(agp);
         tbl = agp.Project.DB.TableItem("customers");
         fld = tbl.FieldItem("id");

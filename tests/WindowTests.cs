@@ -9,16 +9,12 @@ public class WindowTests
     // handler in place of the dialog, which clicks the given button
     static AGP LoadAccessProject(string answer, out string question)
     {
-        System.GC.Collect();
-        System.GC.WaitForPendingFinalizers();
         var agp = TestEnv.WithSqlite(out _);
-        System.GC.SuppressFinalize(agp);
         var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.Ok(agp);
         File.WriteAllText(file, File.ReadAllText(file).Replace("DBType=\"SQLITE\"", "DBType=\"ACCESS\""));
         var agp2 = TestEnv.NewAgp();
-        System.GC.SuppressFinalize(agp2);
         string asked = null;
         AGPVars._STATUS.ShowDialog3Handler -= AGPVars._STATUS.ShowDialog3;
         AGPVars._STATUS.ShowDialog3Handler += (s, e) => { asked = e.Title + "|" + e.Buttons; e.Result = e.Buttons.Split(',').ToList().IndexOf(answer); };
@@ -35,7 +31,8 @@ public class WindowTests
         Assert.Equal("MS Access not supported|Yes,No", question);
         Assert.Equal("Microsoft SQL Server 2005/2008/2012", agp.Project.DB.DBType);
         Assert.NotNull(agp.Project.DB.TableItem("customers"));
-        agp = LoadAccessProject("No", out _);
-        Assert.Equal("ACCESS", agp.Project.DB.DBType);
+        agp = LoadAccessProject("No", out _); // cancelled: the database is unloaded
+        Assert.Equal("", agp.Project.DB.DBType);
+        Assert.Empty(agp.Project.DB._Tables);
     }
 }

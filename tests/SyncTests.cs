@@ -27,7 +27,7 @@ public class SyncTests
         Exec("DROP DATABASE IF EXISTS " + Db + "; CREATE DATABASE " + Db, "");
         Exec("CREATE TABLE cust (id INT AUTO_INCREMENT PRIMARY KEY, name VARCHAR(50) NOT NULL, city VARCHAR(30), phone VARCHAR(20)); " +
             "CREATE TABLE ord (id INT AUTO_INCREMENT PRIMARY KEY, cust_id INT NOT NULL, amount INT, kind ENUM('x','y') NOT NULL DEFAULT 'x')");
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.LoadDb(Db, "MYSQL", "", "", false, "", "", "127.0.0.1", "3306", "agp", "agp", "", "", "", "utf8");
         TestEnv.Ok(agp);
         return agp;
@@ -36,17 +36,6 @@ public class SyncTests
     // the changes: a column added, a column dropped, a table added, a type changed
     static void Change() => Exec("ALTER TABLE cust ADD email VARCHAR(80); ALTER TABLE cust DROP COLUMN phone; " +
         "CREATE TABLE item (id INT PRIMARY KEY, title VARCHAR(40)); ALTER TABLE ord MODIFY amount DECIMAL(10,2), MODIFY kind ENUM('x','y','z') NOT NULL DEFAULT 'x'");
-
-    // ~AGP clears the one project (AGPVars.PROJ): let earlier AGPs go first, and keep ours alive as the host does
-    static readonly List<AGP> Kept = new List<AGP>();
-    static AGP NewAgp()
-    {
-        GC.Collect();
-        GC.WaitForPendingFinalizers();
-        var agp = TestEnv.NewAgp();
-        Kept.Add(agp);
-        return agp;
-    }
 
     static string[] Fields(AGP agp, string table) => agp.Project.DB.TableItem(table)._Fields.Select(f => f.FldName).ToArray();
 
@@ -68,7 +57,7 @@ public class SyncTests
     static AGP Open(string file, out string asked)
     {
         string said = null;
-        var agp = NewAgp();
+        var agp = TestEnv.NewAgp();
         agp.Progress.ShowDialog3Handler -= agp.Progress.ShowDialog3;
         agp.Progress.ShowDialog3Handler += (s, e) => { said += e.Title + ";"; e.Result = 1; };
         agp.Load(file, true);

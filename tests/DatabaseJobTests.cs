@@ -300,13 +300,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.True(agp.LoadReport("sales", "orders"), agp.ProjErr);
         Assert.True(agp.LoadChart("by_month", "sales"), agp.ProjErr);
         TestEnv.Ok(agp);
-        var file = Path.Combine(TestEnv.TempDir(), "agp_i10.pmp");
-        agp.Save(file);
-        TestEnv.Ok(agp);
-
-        var agp2 = TestEnv.NewAgp();
-        agp2.Load(file, false);
-        TestEnv.Ok(agp2);
+        var agp2 = TestEnv.Reopen(agp, "agp_i10.pmp");
         Assert.Equal(new[] { "big_orders", "customers", "link_customers", "order_list", "orders", "sales" }, agp2.Project.DB._Tables.Select(t => t.TblName).OrderBy(n => n));
         Assert.Equal(new[] { "id", "customer_id", "amount", "ordered", "double_amount" }, Fields(agp2, "orders"));
         Assert.True(Table(agp2, "orders").FieldItem("double_amount").FldIsCustom);

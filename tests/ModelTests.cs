@@ -7,18 +7,6 @@ public class ModelTests
 {
     static AGP Shop() => TestEnv.WithSqlite(out _);
 
-    // Save the project and load it into a new AGP, as the host reopens it
-    static AGP Reopen(AGP agp)
-    {
-        var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
-        agp.Save(file);
-        TestEnv.Ok(agp);
-        var agp2 = TestEnv.NewAgp();
-        agp2.Load(file, false);
-        TestEnv.Ok(agp2);
-        return agp2;
-    }
-
     [Fact]
     public void MasterDetail()
     {
@@ -28,7 +16,7 @@ public class ModelTests
         Assert.True(agp.AddMasterDetailRelation("customers", "orders", "name", "customer_id"));
         Assert.True(agp.AddMasterDetailRelation("orders", "customers", "id", "id")); // no such pair: ignored
         Assert.True(agp.AddMasterDetail("", "orders")); // empty name: nothing added
-        agp = Reopen(agp);
+        agp = TestEnv.Reopen(agp);
         Assert.Equal(1, agp.Project.MasterDetailCount);
         var md = agp.Project.MasterDetailItem("customers", "orders");
         Assert.Equal(1, md.Seq);
@@ -49,7 +37,7 @@ public class ModelTests
         Assert.False(agp.AddCustomScript("Server", "Table", "", "", "customers", "", "x")); // empty name
         Assert.True(agp.SetGenerateCode("header", "<?php // header ?>"));
         Assert.True(agp.SetCustomScriptCode("Client", "Table", "Form_CustomValidate", "return true;", "add", "orders"));
-        agp = Reopen(agp);
+        agp = TestEnv.Reopen(agp);
         Assert.Equal("return true;", agp.GetCustomScript("Server", "Table", "Row_Inserting", "", "customers", ""));
         Assert.Equal("", agp.GetCustomScript("Server", "Table", "Row_Inserting", "", "nosuch", "")); // unknown table
         Assert.Equal("// global", agp.GetCustomScript("server", "global", "page_loading", "", "", "")); // global: keys ignored
@@ -74,7 +62,7 @@ public class ModelTests
         Assert.False(agp.CodeBaseExist("Server", "Language", "Hello", "fr-FR")); // language not in the project
         Assert.False(agp.CodeBaseExist("Server", "Global", "NoSuchCode"));
         Assert.Null(agp.LoadCodeBase("Server", "Global", "NoSuchCode"));
-        agp = Reopen(agp);
+        agp = TestEnv.Reopen(agp);
         Assert.True(agp.CodeBaseExist("Server", "Language", "Hello", "en-US"));
     }
 
@@ -88,7 +76,7 @@ public class ModelTests
         Assert.False(agp.SaveLocale("", "{}"));
         Assert.False(agp.SaveLocale("it-IT", "not json"));
         Assert.NotEqual("", agp.ProjErr);
-        agp = Reopen(agp);
+        agp = TestEnv.Reopen(agp);
         Assert.Equal("fr-FR,de-DE", agp.GetLocales());
         Assert.Equal("{\"decimal_point\":\",\"}", agp.LoadLocale("FR-fr"));
         Assert.Equal("", agp.LoadLocale("it-IT"));
@@ -106,9 +94,9 @@ public class ModelTests
         agp.Project.Language.SetFieldPhrase("en-US", "orders", "amount", "FldCaption", "Total");
         var file = Path.Combine(TestEnv.TempDir(), "phrases.xml");
         Assert.True(agp.SaveLanguagePhrasesToFile(file));
-        agp = Reopen(Shop());
+        agp = TestEnv.Reopen(Shop());
         Assert.True(agp.LoadLanguagePhrasesFromFile(file));
-        agp = Reopen(agp);
+        agp = TestEnv.Reopen(agp);
         Assert.Equal("Clients", agp.Project.Language.GetTablePhrase("en-US", "customers", "TblCaption"));
         Assert.Equal("Total", agp.Project.Language.GetFieldPhrase("en-US", "orders", "amount", "FldCaption"));
         Assert.False(agp.LoadLanguagePhrasesFromFile(Path.Combine(TestEnv.TempDir(), "none.xml")));

@@ -87,20 +87,6 @@ public class StartTests
     }
 
     [Fact]
-    public void OpenSaveRoundTrip() // the host's second job: a database into a new project, saved
-    {
-        var agp = TestEnv.WithSqlite(out var db);
-        TestEnv.Ok(agp);
-        var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
-        agp.Save(file);
-        TestEnv.Ok(agp);
-        var agp2 = TestEnv.NewAgp();
-        agp2.Load(file, false);
-        TestEnv.Ok(agp2);
-        Assert.Equal(2, agp2.Project.DB._Tables.Count);
-    }
-
-    [Fact]
     public void OpensAndSavesSample()
     {
         var agp = OpenSample(out var file);

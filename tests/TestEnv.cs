@@ -47,6 +47,18 @@ static class TestEnv
     // no error set by the last job
     public static void Ok(AGP agp) => Xunit.Assert.True(string.IsNullOrEmpty(agp.ProjErr), agp.ProjErr);
 
+    // save the project and load it into a new AGP, as the host reopens it
+    public static AGP Reopen(AGP agp, string name = "shop.pmp")
+    {
+        var file = Path.Combine(TempDir(), name);
+        agp.Save(file);
+        Ok(agp);
+        var agp2 = NewAgp();
+        agp2.Load(file, false);
+        Ok(agp2);
+        return agp2;
+    }
+
     // a SQLite file with two tables, loaded into a new project
     public static AGP WithSqlite(out string dbFile)
     {

@@ -120,7 +120,11 @@ public class StartTests
         Assert.Equal(agp.Json(), File.ReadAllText(Path.Combine(dir, "a.json")));
         Assert.True(agp.ProjJsonToFile(Path.Combine(dir, "b.json")));
         Assert.Equal(agp.ProjJson(), File.ReadAllText(Path.Combine(dir, "b.json")));
-        Assert.Equal("sample", (string)JObject.Parse(agp.ProjJson())["ProjName"]);
+        var proj = JObject.Parse(agp.ProjJson());
+        Assert.Equal("sample", (string)proj["ProjName"]);
+        Assert.Equal("15", (string)proj["ThemeFormGroupMarginBottom"]); // a setting that AddProperties adds
+        Assert.DoesNotContain("FldName", agp.ProjJson()); // no table's fields
+        Assert.Contains("FldName", agp.Json());
         agp.SaveToJsonFile(Path.Combine(dir, "c.json"));
         TestEnv.Ok(agp);
         Assert.Equal(agp.Json(), File.ReadAllText(Path.Combine(dir, "c.json")));

@@ -193,7 +193,7 @@ public partial class AGP {
 	public String ProjJson() {
 		string v = common.LoadRegValue("HKCU", common.reg_Section_Settings_General, "FormatJson");
 		bool formatJson = common.ConvertToBoolean(v);
-		JObject jo = JObject.FromObject(this.Project);
+		JObject jo = JObject.FromObject(this.Project, JsonSerializer.Create(new JsonSerializerSettings() { ContractResolver = new ProjectContractResolver() }));
 		AddProperties(ref jo); // ** Properties
 		String json = JsonConvert.SerializeObject(jo, formatJson ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None,
 			new JsonSerializerSettings() { ContractResolver = new ProjectContractResolver() });

@@ -51,6 +51,9 @@ public class SyncTests
         Assert.Equal(2, agp.CheckTable("cust"));
         Assert.Equal(1, agp.CheckTable("ord"));
         Assert.Equal(new[] { "id", "name", "city", "phone" }, Fields(agp, "cust")); // nothing applied
+        Exec("DROP TABLE ord");
+        Assert.Equal(1, agp.CheckTable("ord")); // a table the database no longer has
+        TestEnv.Ok(agp);
     }
 
     // Load(file, true) as the host opens a project, answering the questions with Update

@@ -14,9 +14,14 @@ namespace DORLERO
         public int ChkSchema(string TableName)
         {
             AGPDatabase Db = this.Project.DB;
-            this.Project.DBSchema = new AGPDatabase { DBLoadSchema = true };
-            int rc = this.Project.DBSchema.LoadDb(Db.DBName, Db.DBType, Db.DBPath, Db.DBPhyPath, Db.DBUseServerMapPath, Db.DBConnstr, Db.DBSchema,
-                Db.DBHost, Db.DBPort, Db.DBUID, Db.DBPwd, Db.DBSID, Db.DBConnectionMethod, Db.DBURL, Db.DBEncoding, TableName, string.Empty);
+            Func<string, int> load = name => (this.Project.DBSchema = new AGPDatabase { DBLoadSchema = true }).LoadDb(Db.DBName, Db.DBType, Db.DBPath, Db.DBPhyPath, Db.DBUseServerMapPath, Db.DBConnstr, Db.DBSchema,
+                Db.DBHost, Db.DBPort, Db.DBUID, Db.DBPwd, Db.DBSID, Db.DBConnectionMethod, Db.DBURL, Db.DBEncoding, name, string.Empty);
+            int rc = load(TableName);
+            if (rc != 0 && !string.IsNullOrEmpty(TableName)) // a table the database no longer has fails alone: load them all, it counts as deleted below
+            {
+                this.Project.ProjErr = string.Empty;
+                rc = load(string.Empty);
+            }
             if (rc != 0)
             {
                 this.Project.ProjErrDb = Db.DBID;

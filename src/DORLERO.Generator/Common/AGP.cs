@@ -188,7 +188,7 @@ namespace DORLERO
                 Project.AppCompatVersion = appVer;
 
             // Reload the controls of the current template
-            folder = GetTemplateFolder(Project.Template, "Script", false, true, false, false);
+            folder = Project.Template; // the template folder itself, as GenCheck reads it
             if (string.IsNullOrEmpty(folder))
             {
                 Project.ProjErr = "Load template file failed. " + Project.ProjErr;

@@ -26,6 +26,10 @@ public class ModelTests
         Assert.Equal("name", Assert.Single(md.Relations).MasterField);
         Assert.True(agp.DeleteMasterDetail("customers", "orders"));
         Assert.Equal(0, agp.Project.MasterDetailCount);
+        foreach (var detail in new[] { "orders", "customers" }) // two relations of one master to a field the database lacks
+            Assert.True(agp.AddMasterDetail("customers", detail) && agp.AddMasterDetailRelation("customers", detail, "id", "nosuch"));
+        agp.SynchronizeDB(false, false);
+        Assert.Equal(0, agp.Project.MasterDetailCount);
     }
 
     [Fact]

@@ -100,7 +100,7 @@ public partial class AGP {
 
 	// Check orphan master / detail and delete them
 	private void SyncMasterDetails() {
-		Dictionary<string, string> delRel = new Dictionary<string, string>();
+		List<KeyValuePair<string, string>> delRel = new List<KeyValuePair<string, string>>();
 
 		// Detect missing tables and fields
 		foreach (var md in this.Project.MasterDetails) {
@@ -115,8 +115,8 @@ public partial class AGP {
 					}
 				}
 			}
-			if (!isValid && !delRel.ContainsKey(md.MasterTable))
-				delRel.Add(md.MasterTable, md.DetailTable);
+			if (!isValid)
+				delRel.Add(new KeyValuePair<string, string>(md.MasterTable, md.DetailTable));
 		}
 
 		// Delete

@@ -69,6 +69,8 @@ public class StartTests
         Assert.True(agp.SetV("PagerStyle", "3")); // a project property
         Assert.Equal(3, agp.GetV("PagerStyle"));
         Assert.False(agp.SetV("PagerStyle", "x"));
+        agp.Project.Properties.RemoveAll(p => p.Id == "ThemeFormGroupMarginBottom"); // not in the project yet
+        Assert.Equal("15", agp.GetV("ThemeFormGroupMarginBottom")); // from the Theme section
         Assert.True(agp.SetV("ThemeFormGroupMarginBottom", 20)); // a setting of settings.xml, typed by it
         Assert.Equal("20", agp.GetV("ThemeFormGroupMarginBottom"));
         Assert.True(agp.SetV("MyCount", 7)); // a new setting, typed by its value

@@ -2309,7 +2309,7 @@ namespace DORLERO
                 {
                     var settingsCategory = !String.IsNullOrEmpty(Name) && Name.ToLowerInvariant().StartsWith("theme") ? "Theme" : "Project";
                     var type = Settings.LoadSettingType(settingsCategory, Name);
-                    var value = Settings.LoadSettingValue("Project", Name);
+                    var value = Settings.LoadSettingValue(settingsCategory, Name);
                     if (String.IsNullOrEmpty(type)) 
                         type = "String";
                     if (!String.IsNullOrEmpty(value))

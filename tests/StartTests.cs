@@ -96,6 +96,7 @@ public class StartTests
         Assert.Equal(Path.Combine(TestEnv.App, "templates", "plain"), agp.Project.Template);
         Assert.Equal("sample", agp.Project.ProjName);
         Assert.Equal("customers,orders", string.Join(",", agp.Project.DB._Tables.Select(t => t.TblName)));
+        agp.Project.DB.TableItem("customers").FieldItem("name").FldTagMaxLength = -1; // from a column of unlimited size
         agp.Project.DB.TableItem("orders").TblCaption = "Orders";
         agp.SetV("MyNote", "kept");
         var json = agp.Json();
@@ -107,6 +108,7 @@ public class StartTests
         TestEnv.Ok(agp2);
         Assert.False(agp2.IsDirty());
         Assert.Equal(json, agp2.Json()); // tables, fields, settings and lists
+        Assert.Equal(-1, agp2.Project.DB.TableItem("customers").FieldItem("name").FldTagMaxLength);
     }
 
     [Fact]

@@ -1395,7 +1395,7 @@ namespace DORLERO
             }
         }
 
-        [JsonIgnore, XmlAttribute("FldTagMaxLength"), DefaultValue("-1")]
+        [JsonIgnore, XmlAttribute("FldTagMaxLength"), DefaultValue("0")]
         public string FldTagMaxLength_Serialized
         {
             get

@@ -213,7 +213,7 @@ public partial class AGP {
 			String json = Json(); // Convert to Json
 
 			// Write Json to file
-			TextWriter txtWriter = new StreamWriter(jsonFile);
+			using TextWriter txtWriter = new StreamWriter(jsonFile);
 			txtWriter.Write(json);
 			txtWriter.Close();
 		} catch (Exception ex) {
@@ -250,15 +250,17 @@ public partial class AGP {
 		int n;
 		int.TryParse(v, out n);
 		if (n <= 0) n = 10;
-		if (!BackupProject(projFile, AGPVars.BackupFolder, n)) // Back up failed, not save
+		if (!BackupProject(projFile, AGPVars.BackupFolder, n)) { // Back up failed, not save
+			SetupViewEditTemplates();
 			return;
+		}
 
 		XmlSerializer xs = new XmlSerializer(typeof(AGPProject));
 		try {
 			Progress.ShowStatus2("Saving project. Please wait...");
 			XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
 			ns.Add("", "");
-			TextWriter writer = new StreamWriter(projFile);
+			using TextWriter writer = new StreamWriter(projFile);
 			xs.Serialize(writer, this.Project, ns);
 			writer.Close();
 			this.Progress.CloseStatus();
@@ -288,7 +290,7 @@ public partial class AGP {
 		try {
 			XmlSerializerNamespaces ns = new XmlSerializerNamespaces();
 			ns.Add("", "");
-			TextWriter writer = new StreamWriter(FileName);
+			using TextWriter writer = new StreamWriter(FileName);
 			xs.Serialize(writer, xmlobject, ns);
 			writer.Close();
 			return true;

@@ -63,6 +63,7 @@ namespace DORLERO
                     return;
                 AGPVars.IsDirty = true;
                 _TblName = (string.IsNullOrEmpty(value) ? string.Empty : value);
+                _EntityName = string.Empty; // Derived from the new name when next read
 
                 // Handle dot and space in table name
                 string tblName = _TblName;
@@ -3796,7 +3797,7 @@ namespace DORLERO
         {
             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
             string strSubKey = common.reg_Section_Settings + "\\Table";
-            Microsoft.Win32.RegistryKey sk = rk.OpenSubKey(strSubKey); // Read
+            using Microsoft.Win32.RegistryKey sk = rk.OpenSubKey(strSubKey); // Read
             if (sk != null)
             {
                 foreach (string sk_name in sk.GetValueNames())

@@ -66,7 +66,7 @@ namespace DORLERO
         {
             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
             string regSubKey = common.reg_Section_Settings + "\\" + "Chart";
-            Microsoft.Win32.RegistryKey rsk = rk.OpenSubKey(regSubKey);
+            using Microsoft.Win32.RegistryKey rsk = rk.OpenSubKey(regSubKey);
 
             if (rsk != null)
             {
@@ -526,7 +526,7 @@ namespace DORLERO
         public string ChartYAxisMinValue_Serialized
         {
             get { return ChartYAxisMinValue.ToString(); }
-            set { ChartYAxisMinValue = Convert.ToInt32((string.IsNullOrEmpty(value)) ? "0" : value); }
+            set { ChartYAxisMinValue = Convert.ToInt64((string.IsNullOrEmpty(value)) ? "0" : value); }
         }
 
         /// <include file="..\Includes\pmcharts.xml" path="*/member[@name='ChartYAxisMaxValue']/*" />
@@ -545,7 +545,7 @@ namespace DORLERO
         public string ChartYAxisMaxValue_Serialized
         {
             get { return ChartYAxisMaxValue.ToString(); }
-            set { ChartYAxisMaxValue = Convert.ToInt32((string.IsNullOrEmpty(value)) ? "0" : value); }
+            set { ChartYAxisMaxValue = Convert.ToInt64((string.IsNullOrEmpty(value)) ? "0" : value); }
         }
 
         /// <include file="..\Includes\pmcharts.xml" path="*/member[@name='ChartShowNames']/*" />

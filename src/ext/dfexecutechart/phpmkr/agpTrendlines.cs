@@ -57,8 +57,8 @@ namespace DORLERO
         [JsonIgnore, XmlAttribute("TrendStartValue")]
         public string TrendStartValue_Serialized
         {
-            get { return TrendStartValue.ToString(); }
-            set { TrendStartValue = Convert.ToDouble((!string.IsNullOrEmpty(value)) ? value : "0"); }
+            get { return TrendStartValue.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+            set { TrendStartValue = Convert.ToDouble((!string.IsNullOrEmpty(value)) ? value : "0", System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         [XmlIgnore]
@@ -75,8 +75,8 @@ namespace DORLERO
         [JsonIgnore, XmlAttribute("TrendEndValue")]
         public string TrendEndValue_Serialized
         {
-            get { return TrendEndValue.ToString(); }
-            set { TrendEndValue = Convert.ToDouble((!string.IsNullOrEmpty(value)) ? value : "0"); }
+            get { return TrendEndValue.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+            set { TrendEndValue = Convert.ToDouble((!string.IsNullOrEmpty(value)) ? value : "0", System.Globalization.CultureInfo.InvariantCulture); }
         }
 
         [XmlAttribute("TrendColor")]
@@ -301,7 +301,7 @@ namespace DORLERO
             var regHKUR = Registry.CurrentUser;
 
             string regKey = common.reg_Section_Settings + "\\Trendline";
-            var regKeyTrendlne = regHKUR.OpenSubKey(regKey);
+            using var regKeyTrendlne = regHKUR.OpenSubKey(regKey);
             if (regKeyTrendlne != null)
             {
                 foreach (string regName in regKeyTrendlne.GetValueNames())

@@ -486,7 +486,7 @@ namespace DORLERO
             try
             {
                 bool loaded = false;
-                XmlTextReader reader = new XmlTextReader(sFile);
+                using XmlTextReader reader = new XmlTextReader(sFile);
                 reader.XmlResolver = null;
                 reader.WhitespaceHandling = WhitespaceHandling.None;
                 while (!reader.EOF)

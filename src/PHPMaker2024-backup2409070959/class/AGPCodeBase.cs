@@ -80,7 +80,7 @@ public class AGPCodeBase
             m_codebase_backup = new List<AGCodeBase>(m_codebase);
             m_codebase.Clear();
 
-            XmlTextReader xtr = new XmlTextReader(file);
+            using XmlTextReader xtr = new XmlTextReader(file);
             xtr.WhitespaceHandling = WhitespaceHandling.None;
             xtr.XmlResolver = null;
 

@@ -5066,7 +5066,7 @@ namespace DORLERO
         {
             RegistryKey rk = Registry.CurrentUser;
             var keyName = common.reg_Section_Settings + "\\Field";
-            var rkSub = rk.OpenSubKey(keyName);
+            using var rkSub = rk.OpenSubKey(keyName);
             if (rkSub != null)
             {
                 foreach (String KeyName in rkSub.GetValueNames())

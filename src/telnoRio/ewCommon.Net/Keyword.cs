@@ -33,7 +33,7 @@ namespace DORLERO
 		{
 			try
 			{
-				XmlTextReader xtr = new XmlTextReader(file);
+				using XmlTextReader xtr = new XmlTextReader(file);
 				xtr.WhitespaceHandling = WhitespaceHandling.None;
 				while (!xtr.EOF)
 				{

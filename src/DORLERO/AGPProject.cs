@@ -2391,7 +2391,7 @@ namespace DORLERO
                 ProjErr = "";
                 ldb.DBID = Name;
                 ldb.DBSeq = LinkDBs.Count + 1;
-                m_curDBSeq = DB.DBSeq;
+                m_curDBSeq = ldb.DBSeq;
                 LinkDBs.Add(ldb);
             }
         }

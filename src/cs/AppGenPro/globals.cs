@@ -291,7 +291,7 @@ namespace DORLERO
         /// <returns>True if use popup calendar, False otherwise</returns>
         public static bool IsPopupCalendar()
         {
-            foreach (var t in AGPVars.PROJ.DB._Tables)
+            foreach (var t in AGPVars.PROJ?.DB._Tables ?? [])
             {
                 if (t.TblGen)
                 {

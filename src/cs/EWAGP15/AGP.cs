@@ -302,7 +302,7 @@ namespace DORLERO
                     Project.DefaultLanguageFile = langfile;
                 }
                 // Language files
-                List<string> languageFiles = Project.LanguageFiles.Split(',').ToList();
+                List<string> languageFiles = Project.LanguageFiles.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 List<string> validFiles = new List<string>();
                 List<string> invalidFiles = new List<string>();
                 foreach (string fileName in languageFiles) {

@@ -757,7 +757,7 @@ namespace DORLERO
                     AGPExtChart extchart = exttable.ChartItem(sChartName);
                     if (extchart != null)
                     {
-                        string AttType = extension.PROJ.ExtProperties.GetPropertyType(exttable.Properties, sAttName, sExtName, "//Project/Database/Table/Chart/Attribute");
+                        string AttType = extension.PROJ.ExtProperties.GetPropertyType(extchart.Properties, sAttName, sExtName, "//Project/Database/Table/Chart/Attribute");
 
                         // Set value
                         extchart.ExtProperties.SetProperty(ref extchart.Properties, sAttName, AttType, val);

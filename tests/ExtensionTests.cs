@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using DORLERO;
 using Xunit;
 
@@ -138,6 +139,27 @@ public class ExtensionTests
         Assert.Equal("Hi", agp2.GetExtProjAtt("myext", "Greeting"));
         Assert.Equal(25, agp2.GetExtFldAtt("myext", "orders", "amount", "Width"));
         Assert.Equal(true, agp2.GetExtTblAtt("myext", "orders", "Striped"));
+    }
+
+    // an extension of another major version: GenCheck asks whether to remove it (and its folder)
+    [Fact]
+    public void IncompatibleExtensionIsRemovedOnlyOnYes()
+    {
+        foreach (var answer in new[] { "No", "Yes" })
+        {
+            var agp = TestEnv.WithSqlite(out _);
+            var dir = MakeExt(TestEnv.TempDir(), "old");
+            File.WriteAllText(Path.Combine(dir, "old.xml"), string.Format(Xml, "grid").Replace("24.0.0", "23.0.0"));
+            Directory.CreateDirectory(Path.Combine(dir, "js"));
+            Assert.True(agp.AddExtension("old", "", "old.xml"));
+            agp.Project.Template = Path.Combine(TestEnv.App, "templates", "plain");
+            agp.Project.Destination = TestEnv.TempDir();
+            agp.Progress.ShowDialog3Handler -= agp.Progress.ShowDialog3;
+            agp.Progress.ShowDialog3Handler += (s, e) => e.Result = e.Buttons.Split(',').ToList().IndexOf(answer);
+            agp.GenCheck();
+            Assert.Equal(answer == "No", agp.Project.ExtensionItem("old") != null);
+            Assert.Equal(answer == "No", Directory.Exists(dir));
+        }
     }
 
     [Fact]

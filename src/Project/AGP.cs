@@ -703,7 +703,7 @@ namespace DORLERO
 					foreach (DirectoryInfo dr in d.GetDirectories())
 					{
 						DeleteFolder(dr.FullName);//Call recursively for SubFolders
-						dr.Delete(true);//Delete SubFolders
+						if (Directory.Exists(dr.FullName)) dr.Delete(true);//Delete SubFolders the call above left
 					}
 					Directory.Delete(Folder);
 				}

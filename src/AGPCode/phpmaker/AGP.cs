@@ -676,6 +676,8 @@ using LibGit2Sharp;
                                     if (ret == 0 && !usingGit) {
                                         DeleteFolder(sFileName);
                                     }
+                                    if (ret != 0)
+                                        resultGitAPI = DialogResult.No;
                                 }
                                 if (resultGitAPI == DialogResult.Yes)	{
                                     Project.GenCache.DeleteCache("extension", sExtensionName);

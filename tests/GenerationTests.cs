@@ -53,6 +53,19 @@ public class GenerationTests
         Assert.Equal("Ordersedit.php", agp.Project.DB.TableItem("orders").ControlList.Item("edit").ItemFn);
     }
 
+    // a copy control over a destination file that it may overwrite
+    [Fact]
+    public void GenScriptCopiesOverExistingFile()
+    {
+        var tpl = Template("<PHPMaker version=\"24.0.0\"><control id=\"css\" type=\"copy\" ifiles=\"site.css\" overwrite=\"1\" /></PHPMaker>");
+        File.WriteAllText(Path.Combine(tpl, "site.css"), "new");
+        var agp = Shop(tpl);
+        File.WriteAllText(Path.Combine(agp.Project.Destination, "site.css"), "old");
+        Assert.NotEqual("", agp.GenScript());
+        TestEnv.Ok(agp);
+        Assert.Equal("new", File.ReadAllText(Path.Combine(agp.Project.Destination, "site.css")));
+    }
+
     // the host opens a saved project whose template is gone (registry default used) and generates
     [Fact]
     public void GenScriptWritesProjectJsonAndMiscFiles()

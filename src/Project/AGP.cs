@@ -553,10 +553,11 @@ namespace DORLERO
 											Progress.SendMessage("Deleting file " + file + "...\r\n");
 											System.IO.File.Delete(outFileDsn);
 										}
+										System.IO.File.Copy(inFileName, outFileDsn);
 									}
 									catch (Exception ex)
 									{
-										Progress.SendMessage("Delete file " + file + " failed:" + ex.Message + "\r\n", true);
+										Progress.SendMessage("Copy file " + file + " failed:" + ex.Message + "\r\n", true);
 									}
 								}
 							}

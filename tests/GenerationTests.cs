@@ -53,6 +53,21 @@ public class GenerationTests
         Assert.Equal("Ordersedit.php", agp.Project.DB.TableItem("orders").ControlList.Item("edit").ItemFn);
     }
 
+    // a custom file named shorter than ".php"
+    [Fact]
+    public void GenCheckListsShortCustomFile()
+    {
+        var agp = Shop(Template("<PHPMaker version=\"24.0.0\"><control id=\"custom\" type=\"report\" /></PHPMaker>"));
+        agp.Project.DB.AddTable("faq");
+        var faq = agp.Project.DB.TableItem("faq");
+        faq.TblType = "REPORT";
+        faq.TblReportType = "custom";
+        faq.TblGen = true;
+        agp.GenCheck();
+        TestEnv.Ok(agp);
+        Assert.False(faq.ControlList.Item("custom").ItemHasHeaderFooter);
+    }
+
     // a copy control over a destination file that it may overwrite
     [Fact]
     public void GenScriptCopiesOverExistingFile()

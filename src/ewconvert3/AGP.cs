@@ -89,7 +89,7 @@ namespace DORLERO
                             bool AuditTrailToDB = GetVBoolean("AuditTrailToDB");
                             if (AuditTrailToDB && Tbl.TblName == Convert.ToString(GetV("AuditTrailTable")) && !Tbl.TblGen) // Export table export (include) audit trail
                                 isInList = true;
-                            Ctrl.CtrlSkipHeaderFooter = Tbl.ControlList.Item(Ctrl.CtrlID).ItemSkipHeaderFooter;
+                            Ctrl.CtrlSkipHeaderFooter = Tbl.ControlList.Item(item_id).ItemSkipHeaderFooter;
                         }
                     }
                     if (isInList)
@@ -143,8 +143,8 @@ namespace DORLERO
                             gen_file_count++;
 
                             // Copy export file for CustomExtHandler (table)
-                            if (Tbl.ControlList.ItemExist(Ctrl.CtrlID))
-                                Tbl.ControlList.Item(Ctrl.CtrlID).ItemDest = outdsn;
+                            if (Tbl.ControlList.ItemExist(CtrlItemId(Ctrl)))
+                                Tbl.ControlList.Item(CtrlItemId(Ctrl)).ItemDest = outdsn;
                             if (!String.IsNullOrEmpty(Project.ProjErr)) { // Error
                                 Project.ProjErr = String.Format("{0}: Generate Table {1} {2} page error\r\n{3}", AGPVars.ProductDispName, Tbl.TblName, Ctrl.CtrlID, Project.ProjErr);
                                 return count;
@@ -174,8 +174,8 @@ namespace DORLERO
                         if (CheckCond(Ctrl.CtrlCond, Project.DB.CurrentTableItem, Cht, String.IsNullOrEmpty(Ctrl.CtrlExt)?null:Project.ExtensionItem(Ctrl.CtrlExt))) // Check chart condition
                         { // Condition met
                             bool AddItem = true;
-                            if (Cht.ControlList.ItemExist(Ctrl.CtrlID))
-                                AddItem = Cht.ControlList.Item(Ctrl.CtrlID).ItemGen;
+                            if (Cht.ControlList.ItemExist(CtrlItemId(Ctrl)))
+                                AddItem = Cht.ControlList.Item(CtrlItemId(Ctrl)).ItemGen;
                             if (!AddItem)
                                 continue;
 
@@ -615,7 +615,7 @@ namespace DORLERO
                                 {
                                     if (ctrl.CtrlID == "custom")
                                     {
-                                        tbl.ControlList.Item(item_id).ItemHasHeaderFooter = tbl.IncludeFiles && tbl.TblName.Substring(tbl.TblName.Length - 4).ToLowerInvariant() == ".php";
+                                        tbl.ControlList.Item(item_id).ItemHasHeaderFooter = tbl.IncludeFiles && tbl.TblName.ToLowerInvariant().EndsWith(".php");
                                     }
                                     else
                                     {

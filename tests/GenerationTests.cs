@@ -93,6 +93,7 @@ public class GenerationTests
         var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", Plain);
+        TestEnv.SetReg(TestEnv.General, "LanguageProjectAttributes", "ProjName,SyncLog"); // SyncLog: null before a sync
         try
         {
             agp = TestEnv.NewAgp();
@@ -105,8 +106,9 @@ public class GenerationTests
             foreach (var f in new[] { "shop.en-US.xml", "en-US.json", "site.css", "logo.png" })
                 Assert.True(File.Exists(Path.Combine(dest, f)), f);
             Assert.Contains("\"decimal_point\"", File.ReadAllText(Path.Combine(dest, "en-US.json")));
+            Assert.Contains("<phrase id=\"projname\" value=\"shop\" />", File.ReadAllText(Path.Combine(dest, "shop.en-US.xml")));
         }
-        finally { TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", ""); }
+        finally { TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", ""); TestEnv.SetReg(TestEnv.General, "LanguageProjectAttributes", ""); }
     }
 
     [Fact]

@@ -319,7 +319,7 @@ namespace DORLERO {
 							if (string.IsNullOrEmpty(attvalue)) { // Get from project
 								System.Reflection.PropertyInfo fi = AGPVars.PROJ.GetType().GetProperty(attid);
 								if (fi != null) // Found property
-									attvalue = fi.GetValue(AGPVars.PROJ, null).ToString();
+									attvalue = fi.GetValue(AGPVars.PROJ, null)?.ToString() ?? string.Empty;
 							}
 							if (!string.IsNullOrEmpty(attvalue)) { // Output
 								XmlNode anode = xmldoc.CreateElement("phrase");
@@ -347,7 +347,7 @@ namespace DORLERO {
 								if (string.IsNullOrEmpty(attvalue)) { // Get from menu
 									System.Reflection.PropertyInfo fi = mnu.GetType().GetProperty(attid);
 									if (fi != null) // Found property
-										attvalue = fi.GetValue(mnu, null).ToString();
+										attvalue = fi.GetValue(mnu, null)?.ToString() ?? string.Empty;
 								}
 								if (!string.IsNullOrEmpty(attvalue)) { // Output
 									XmlNode anode = xmldoc.CreateElement("phrase");

@@ -597,7 +597,6 @@ namespace DORLERO {
 						int k = 0;
 						foreach (XmlNode fnode in fnodes) {
 							string id2 = common.GetNodeAtt(fnode, "id");
-							k++;
 							XmlNodeList fpnodes = common.SelectNodes((XmlElement)fnode, "phrase");
 							string json = string.Empty;
 							foreach (XmlNode pnode2 in fpnodes) {
@@ -617,8 +616,8 @@ namespace DORLERO {
 								}
 							}
 							if (!string.IsNullOrEmpty(json))
-								objStream.Add("\"" + AGPVars.JsEncode2(id2) + "\": {" +
-									json + "}" + (k < fnodes.Count ? ", " : string.Empty));
+								objStream.Add((k++ > 0 ? ", " : string.Empty) + "\"" + AGPVars.JsEncode2(id2) + "\": {" +
+									json + "}");
 						}
 						objStream.Add("}");
 						objStream.Add("}" + (i < tnodes.Count ? "," : string.Empty) + "\r\n");

@@ -250,7 +250,7 @@ using LibGit2Sharp;
                 foreach (string sIFileName in arrFileName) {
                     string sFile = common.CombinePath(AGPVars.CurrentFolder, sIFileName.Trim());
                     if (File.Exists(sFile)) {
-                        int check = CheckFileCache(Ctrl.CtrlID + Ctrl.CtrlTagExt, sIFileName, AGPVars.CurrentFolder, dCacheDate);
+                        int check = CheckFileCache(Ctrl.CtrlID + Ctrl.CtrlTagExt, sIFileName.Trim(), AGPVars.CurrentFolder, dCacheDate);
                         if (check != 0 ) {
                             Ctrl.CtrlGen = true;
                             return check;

@@ -83,6 +83,8 @@ namespace DORLERO
                 else
                     Project.ProjErr = "Incorrect template file used: " + template;
             }
+            else
+                Project.ProjErr = "Template file '" + template + "' does not exist";
             if (!loaded)
                 return false;
 
@@ -675,6 +677,7 @@ namespace DORLERO
                         catch (Exception) { }
                     } // update AGPProject with registry value
                 }
+                key.Close();
             }
             AGPVars.LanguageFolder = common.LoadRegDefault("LanguageFolder");
 
@@ -743,9 +746,11 @@ namespace DORLERO
                     RegistryValueKind valueKind = key.GetValueKind(name);
                     childKey.SetValue(name, value, valueKind);
                 }
+                childKey.Close();
 
                 // Convert all Sub keys (recursive)
                 string[] subKeyNames = key.GetSubKeyNames();
+                key.Close();
                 foreach (string subKey in subKeyNames)
                 {
                     CopySectionFromLocalMachine(sSectionKey + "\\" + subKey);

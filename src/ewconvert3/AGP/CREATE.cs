@@ -179,7 +179,7 @@ namespace DORLERO {
 				return false;
 			try {
 				var obj = JObject.Parse(json);
-				var locale = Project.Locales.Find(p => p.Id == localeId);
+				var locale = Project.Locales.Find(p => p.Id.ToLowerInvariant() == localeId.ToLowerInvariant());
 				if (locale == null) {
 					locale = new AGPLocale();
 					locale.Id = localeId;
@@ -630,6 +630,7 @@ namespace DORLERO {
 				}
 			} catch (Exception ex) {
 				Project.ProjErr = ex.Message;
+				throw;
 			}
 		}
 
@@ -711,6 +712,7 @@ namespace DORLERO {
 					}
 				} catch (Exception ex) {
 					Project.ProjErr = ex.Message;
+					return false;
 				}
 			}
 			return true;

@@ -53,6 +53,34 @@ public class GenerationTests
         Assert.Equal("Ordersedit.php", agp.Project.DB.TableItem("orders").ControlList.Item("edit").ItemFn);
     }
 
+    // a custom file named shorter than ".php"
+    [Fact]
+    public void GenCheckListsShortCustomFile()
+    {
+        var agp = Shop(Template("<PHPMaker version=\"24.0.0\"><control id=\"custom\" type=\"report\" /></PHPMaker>"));
+        agp.Project.DB.AddTable("faq");
+        var faq = agp.Project.DB.TableItem("faq");
+        faq.TblType = "REPORT";
+        faq.TblReportType = "custom";
+        faq.TblGen = true;
+        agp.GenCheck();
+        TestEnv.Ok(agp);
+        Assert.False(faq.ControlList.Item("custom").ItemHasHeaderFooter);
+    }
+
+    // a copy control over a destination file that it may overwrite
+    [Fact]
+    public void GenScriptCopiesOverExistingFile()
+    {
+        var tpl = Template("<PHPMaker version=\"24.0.0\"><control id=\"css\" type=\"copy\" ifiles=\"site.css\" overwrite=\"1\" /></PHPMaker>");
+        File.WriteAllText(Path.Combine(tpl, "site.css"), "new");
+        var agp = Shop(tpl);
+        File.WriteAllText(Path.Combine(agp.Project.Destination, "site.css"), "old");
+        Assert.NotEqual("", agp.GenScript());
+        TestEnv.Ok(agp);
+        Assert.Equal("new", File.ReadAllText(Path.Combine(agp.Project.Destination, "site.css")));
+    }
+
     // the host opens a saved project whose template is gone (registry default used) and generates
     [Fact]
     public void GenScriptWritesProjectJsonAndMiscFiles()
@@ -65,6 +93,7 @@ public class GenerationTests
         var file = Path.Combine(TestEnv.TempDir(), "shop.pmp");
         agp.Save(file);
         TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", Plain);
+        TestEnv.SetReg(TestEnv.General, "LanguageProjectAttributes", "ProjName,SyncLog"); // SyncLog: null before a sync
         try
         {
             agp = TestEnv.NewAgp();
@@ -77,8 +106,9 @@ public class GenerationTests
             foreach (var f in new[] { "shop.en-US.xml", "en-US.json", "site.css", "logo.png" })
                 Assert.True(File.Exists(Path.Combine(dest, f)), f);
             Assert.Contains("\"decimal_point\"", File.ReadAllText(Path.Combine(dest, "en-US.json")));
+            Assert.Contains("<phrase id=\"projname\" value=\"shop\" />", File.ReadAllText(Path.Combine(dest, "shop.en-US.xml")));
         }
-        finally { TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", ""); }
+        finally { TestEnv.SetReg(TestEnv.ProjectDefaults, "Template", ""); TestEnv.SetReg(TestEnv.General, "LanguageProjectAttributes", ""); }
     }
 
     [Fact]

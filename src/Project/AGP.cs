@@ -553,10 +553,11 @@ namespace DORLERO
 											Progress.SendMessage("Deleting file " + file + "...\r\n");
 											System.IO.File.Delete(outFileDsn);
 										}
+										System.IO.File.Copy(inFileName, outFileDsn);
 									}
 									catch (Exception ex)
 									{
-										Progress.SendMessage("Delete file " + file + " failed:" + ex.Message + "\r\n", true);
+										Progress.SendMessage("Copy file " + file + " failed:" + ex.Message + "\r\n", true);
 									}
 								}
 							}
@@ -703,7 +704,7 @@ namespace DORLERO
 					foreach (DirectoryInfo dr in d.GetDirectories())
 					{
 						DeleteFolder(dr.FullName);//Call recursively for SubFolders
-						dr.Delete(true);//Delete SubFolders
+						if (Directory.Exists(dr.FullName)) dr.Delete(true);//Delete SubFolders the call above left
 					}
 					Directory.Delete(Folder);
 				}

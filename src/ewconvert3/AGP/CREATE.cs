@@ -179,7 +179,7 @@ namespace DORLERO {
 				return false;
 			try {
 				var obj = JObject.Parse(json);
-				var locale = Project.Locales.Find(p => p.Id == localeId);
+				var locale = Project.Locales.Find(p => p.Id.ToLowerInvariant() == localeId.ToLowerInvariant());
 				if (locale == null) {
 					locale = new AGPLocale();
 					locale.Id = localeId;
@@ -319,7 +319,7 @@ namespace DORLERO {
 							if (string.IsNullOrEmpty(attvalue)) { // Get from project
 								System.Reflection.PropertyInfo fi = AGPVars.PROJ.GetType().GetProperty(attid);
 								if (fi != null) // Found property
-									attvalue = fi.GetValue(AGPVars.PROJ, null).ToString();
+									attvalue = fi.GetValue(AGPVars.PROJ, null)?.ToString() ?? string.Empty;
 							}
 							if (!string.IsNullOrEmpty(attvalue)) { // Output
 								XmlNode anode = xmldoc.CreateElement("phrase");
@@ -347,7 +347,7 @@ namespace DORLERO {
 								if (string.IsNullOrEmpty(attvalue)) { // Get from menu
 									System.Reflection.PropertyInfo fi = mnu.GetType().GetProperty(attid);
 									if (fi != null) // Found property
-										attvalue = fi.GetValue(mnu, null).ToString();
+										attvalue = fi.GetValue(mnu, null)?.ToString() ?? string.Empty;
 								}
 								if (!string.IsNullOrEmpty(attvalue)) { // Output
 									XmlNode anode = xmldoc.CreateElement("phrase");
@@ -597,7 +597,6 @@ namespace DORLERO {
 						int k = 0;
 						foreach (XmlNode fnode in fnodes) {
 							string id2 = common.GetNodeAtt(fnode, "id");
-							k++;
 							XmlNodeList fpnodes = common.SelectNodes((XmlElement)fnode, "phrase");
 							string json = string.Empty;
 							foreach (XmlNode pnode2 in fpnodes) {
@@ -617,8 +616,8 @@ namespace DORLERO {
 								}
 							}
 							if (!string.IsNullOrEmpty(json))
-								objStream.Add("\"" + AGPVars.JsEncode2(id2) + "\": {" +
-									json + "}" + (k < fnodes.Count ? ", " : string.Empty));
+								objStream.Add((k++ > 0 ? ", " : string.Empty) + "\"" + AGPVars.JsEncode2(id2) + "\": {" +
+									json + "}");
 						}
 						objStream.Add("}");
 						objStream.Add("}" + (i < tnodes.Count ? "," : string.Empty) + "\r\n");
@@ -631,6 +630,7 @@ namespace DORLERO {
 				}
 			} catch (Exception ex) {
 				Project.ProjErr = ex.Message;
+				throw;
 			}
 		}
 
@@ -712,6 +712,7 @@ namespace DORLERO {
 					}
 				} catch (Exception ex) {
 					Project.ProjErr = ex.Message;
+					return false;
 				}
 			}
 			return true;

@@ -14,7 +14,8 @@ namespace DORLERO
 		{
 			if (obj != null && wrap == null)
 				wrap = engine.Evaluate("(function (o) { return new Proxy(o, { get: function (t, n) { if (typeof n !== 'string') return undefined; var v = t.GetV(n); if (v === '' && n in t) { v = t[n]; if (typeof v === 'function') v = v.bind(t); } return v; } }); })");
-			engine.AddHostObject(name, obj == null ? null : wrap(obj));
+			if (obj == null) engine.Execute(name + " = null"); // a host object cannot be null: the name is cleared in script
+			else engine.AddHostObject(name, wrap(obj));
 		}
 
 		// Project object (also clears the objects of an earlier call)

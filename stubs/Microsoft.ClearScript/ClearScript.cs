@@ -76,6 +76,7 @@ namespace Microsoft.ClearScript.V8
 
 		public void AddHostObject(string itemName, object target)
 		{
+			if (target == null) throw new ArgumentNullException(nameof(target)); // as ClearScript: a host object is an object
 			Engine.SetValue(itemName, ScriptObject.ToScript(Engine, target));
 		}
 

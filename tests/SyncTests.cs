@@ -87,6 +87,7 @@ public class SyncTests
         Assert.Equal("Customer", agp2.Project.DB.TableItem("cust").FieldItem("name").FldCaption);
         Assert.Equal("\"x\",\"Ex\"|\"y\",\"y\"|\"z\",\"z\"", agp2.Project.DB.TableItem("ord").FieldItem("kind").FldTagValues); // labels kept, values of the database
         Assert.Equal(new[] { "id", "title" }, Fields(agp2, "item"));
+        Assert.Equal(2, agp2.Project.DB.TableItem("ord").FieldItem("amount").FldNumDigits); // INT to DECIMAL: the number format follows
         Assert.Equal(0, agp2.CheckDB());
         var log = File.ReadAllText(Directory.GetFiles(AGPVars.ReportFolder, agp2.Project.ProjVar + "_*.log").Single());
         Assert.Contains("ADDED   : (Field) cust->email", log);
@@ -107,6 +108,7 @@ public class SyncTests
         agp.SyncCustom("cv");
         TestEnv.Ok(agp);
         Assert.Equal(new[] { "id", "name", "city", "amount", "email" }, Fields(agp, "cv")); // added fields come last
+        Assert.Equal(2, agp.Project.DB.TableItem("cv").FieldItem("amount").FldNumDigits);
         Assert.Equal(0, agp.CheckTable("cv"));
     }
 
@@ -124,6 +126,7 @@ public class SyncTests
         agp.SyncLinkTable("lnk_ord");
         TestEnv.Ok(agp);
         Assert.Equal(new[] { "id", "cust_id", "amount", "kind", "note" }, Fields(agp, "lnk_ord"));
+        Assert.Equal(2, agp.Project.DB.TableItem("lnk_ord").FieldItem("amount").FldNumDigits);
         Assert.Equal(0, agp.CheckTable("lnk_ord"));
     }
 

@@ -191,6 +191,7 @@ namespace DORLERO
                                     Fld.FldSync = true;
                                     if (Fld.FldIsCustom)
                                         Fld.FldIsCustom = false;
+                                    int FldDataType = Fld.FldType;
                                     Dictionary<string, string> dict = CopyFieldSchema(SchemaFld, ref Fld, false);
                                     if (dict.Count > 0) // Changed
                                     {
@@ -198,7 +199,6 @@ namespace DORLERO
                                         AddSyncItem("C", "Field", Tbl.TblName, Fld.FldName, Fld.FldSyncMessage);
                                     }
 
-                                    int FldDataType = Fld.FldType;
                                     if (AGPVars.GetFieldType(SchemaFld.FldType) != AGPVars.GetFieldType(FldDataType)) // Field type changed
                                     {
                                         Fld.LoadFldDataTypeDefault(); // Update Field Edit and Field Filter
@@ -532,6 +532,7 @@ namespace DORLERO
                     if (Fld != null) // Field exists
                     {
                         Fld.FldSync = true;
+                        int FldDataType = Fld.FldType;
                         var dict = CopyFieldSchema(SchemaFld, ref Fld, false);
                         if (dict.Count > 0) // Changed
                         {
@@ -539,7 +540,7 @@ namespace DORLERO
                             AddSyncItem("C", "Field", Tbl.TblName, Fld.FldName, Fld.FldSyncMessage);
                         }
 
-                        if (AGPVars.GetFieldType(SchemaFld.FldType) != AGPVars.GetFieldType(Fld.FldType)) // Field type changed
+                        if (AGPVars.GetFieldType(SchemaFld.FldType) != AGPVars.GetFieldType(FldDataType)) // Field type changed
                         {
                             Fld.LoadFldDataTypeDefault(); // Update Field Edit and Field Filter
                         }
@@ -705,6 +706,7 @@ namespace DORLERO
                 if (Fld != null) // Field exists
                 {
                     Fld.FldSync = true;
+                    int FldDataType = Fld.FldType;
                     var dict = CopyFieldSchema(FldSchema, ref Fld, false);
                     if (dict.Count > 0) // Changed
                     {
@@ -712,7 +714,7 @@ namespace DORLERO
                         AddSyncItem("C", "Field", Tbl.TblName, Fld.FldName, Fld.FldSyncMessage);
                     }
 
-                    if (AGPVars.GetFieldType(FldSchema.FldType) != AGPVars.GetFieldType(Fld.FldType)) // Field type changed
+                    if (AGPVars.GetFieldType(FldSchema.FldType) != AGPVars.GetFieldType(FldDataType)) // Field type changed
                     {
                         Fld.LoadFldDataTypeDefault(); // Update Field Edit and Field Filter
                     }

@@ -158,6 +158,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal(("customers", "city"), (v.FieldItem("city").FldSourceTable, v.FieldItem("city").FldSourceField));
         agp.LoadCustomView("order_list", ViewSql, false);
         Assert.Equal("Table/View order_list already exists.", agp.ProjErr);
+        agp.LoadCustomView("Orders", "SELECT nothing FROM orders", false); // a table's name in other case, failing SQL
+        Assert.Equal(new[] { "id", "customer_id", "amount", "ordered" }, Fields(agp, "orders"));
         agp.LoadCustomView("empty", "", false);
         Assert.Equal("Table 'agp_i10.empty' doesn't exist", agp.ProjErr);
 

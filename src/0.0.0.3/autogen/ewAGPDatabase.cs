@@ -916,7 +916,7 @@ namespace DORLERO
                 //u041210 - begin --------------------
                 if (string.IsNullOrEmpty(AGPVars.PROJ.ProjErr))
                 {
-                    if (AddTable(sTableName))
+                    if (string.IsNullOrEmpty(TableExistWithDifferentCase(sTableName)) && AddTable(sTableName))
                     {
                         AGPTable tbl = TableItem(sTableName);
                         tbl.TblLoaded = true; // required for Property grid

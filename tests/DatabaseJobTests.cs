@@ -143,6 +143,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal("CONCAT('x', amount)", Table(agp, "orders").FieldItem("twice").FldSQL);
         Assert.False(agp.ChangeCustomField("orders", "twice", "no_such_column"));
         Assert.Contains("no_such_column", agp.ProjErr);
+        Assert.Equal("CONCAT('x', amount)", Table(agp, "orders").FieldItem("twice").FldSQL); // the working SQL kept
         Assert.True(agp.UnloadCustomField("orders", "twice"), agp.ProjErr);
         Assert.Equal(new[] { "id", "customer_id", "amount", "ordered", "customer_name" }, Fields(agp, "orders"));
     }

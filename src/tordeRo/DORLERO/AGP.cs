@@ -848,9 +848,9 @@ namespace DORLERO {
     {
       // Try with brackets
       string sql = "(" + sSQL + ")";
-      f.FldSQL = sql;
       if (LoadCustomFieldAttr(f, sTableName, sFieldName, sql))
       {
+        f.FldSQL = sql;
         f.LoadFldDefault();
         Project.ProjErr = string.Empty;
         Project.DB.SetTableItem(t.TblName);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DORLERO;
+using Microsoft.Data.Sqlite;
 using MySqlConnector;
 using Npgsql;
 using Xunit;
@@ -225,6 +226,21 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.False(agp.Project.DB.TableExist("link_orders") || agp.Project.DB.TableExist("link_customers"));
         Assert.False(agp.UnloadLinkDB(id));
         Assert.Equal("Link Database with id '" + id + "' not found", agp.ProjErr);
+    }
+
+    [Fact]
+    public void CustomFieldOnSqliteLinkTable()
+    {
+        TestEnv.WithSqlite(out string file);
+        using (var cn = new SqliteConnection("Data Source=" + file))
+        {
+            cn.Open();
+            new SqliteCommand("INSERT INTO orders (customer_id, amount) VALUES (1, 2.5)", cn).ExecuteNonQuery();
+        }
+        var agp = MySql();
+        agp.LoadLinkTable(agp.LoadLinkDb("shop", "SQLITE", file, file, false, "", "", "", "", "", "", "", "", "", "utf8"), "orders", "link_orders");
+        Assert.True(agp.LoadCustomField("link_orders", "twice", "amount * 2"), agp.ProjErr);
+        Assert.Equal(5, Table(agp, "link_orders").FieldItem("twice").FldType); // double, as SQLite tells from a row
     }
 
     // an extension with a chart attribute, in the extensions folder the registry names

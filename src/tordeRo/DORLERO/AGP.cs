@@ -734,12 +734,12 @@ namespace DORLERO {
     }
     else
     {
-      wrkstr = AGPVars.QuotedName(t.TblName, sqs, sqe);
+      wrkstr = AGPVars.QuotedName(ldb != null ? t.LinkTableName : t.TblName, sqs, sqe);
       if (!string.IsNullOrEmpty(t.TblSchema)) wrkstr = AGPVars.QuotedName(t.TblSchema, sqs, sqe) + "." + wrkstr;
     }
     if (string.IsNullOrEmpty(sSQL)) sSQL = "''";
     wrkstr = "SELECT " + sSQL + " AS " + AGPVars.QuotedName(sFieldName, sqs, sqe) + " FROM " + wrkstr;
-    if (Project.DB.DBType?.ToUpperInvariant() == "SQLITE") wrkstr += " LIMIT 1"; else wrkstr += " WHERE 0=1";
+    if ((ldb?.DBType ?? Project.DB.DBType)?.ToUpperInvariant() == "SQLITE") wrkstr += " LIMIT 1"; else wrkstr += " WHERE 0=1";
     AGPDatabase db = new AGPDatabase();
     int nLoadResult = 0;
     if (t.TblType == "LINKTABLE")

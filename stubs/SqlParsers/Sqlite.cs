@@ -38,8 +38,8 @@ namespace DORLERO
 			if (query == null)
 				return N<ParseContext>(All);
 			return N<ParseContext>(N<Sql_stmt_listContext>(N<Sql_stmtContext>(N<Select_stmtContext>(
-				Core(query.Parts[0]), // each further compound part sits in its own Sql_stmt_list, which is what SqlParser.IsUnion counts
-				query.Parts.Skip(1).Select((part, i) => new object[] { N<Compound_operatorContext>(query.Operators[i]), N<Sql_stmt_listContext>(Core(part)) }),
+				Core(query.Parts[0]), // each further compound part follows its compound operator in the same Select_stmt
+				query.Parts.Skip(1).Select((part, i) => new object[] { N<Compound_operatorContext>(query.Operators[i]), Core(part) }),
 				query.Order == null ? null : N<Order_by_stmtContext>(query.Order.Keyword, Each(query.Order, e => N<Ordering_termContext>(e))),
 				query.Tail)), query.End));
 		}

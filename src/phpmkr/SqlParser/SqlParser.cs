@@ -253,7 +253,7 @@ namespace DORLERO
 							return true;
 					}
 					else if (_parserType == ParserType.Sqlite) {
-						if (_xml.SelectNodes("//Sql_stmt_listContext").Count > 1 && _xml.SelectNodes("//TerminalNodeImpl").Cast<XmlElement>().Any(el => el.GetAttribute("value").ToUpper() == "UNION"))
+						if (_xml.SelectNodes("//Select_stmtContext/Select_coreContext").Count > 1 && _xml.SelectNodes("//TerminalNodeImpl").Cast<XmlElement>().Any(el => el.GetAttribute("value").ToUpper() == "UNION"))
 							return true;
 					}
 				} catch (Exception e) {

@@ -27,6 +27,9 @@ public class SqlParserTests
 		string s = "", f = "", w = "", g = "", h = "", o = "";
 		Assert.True(sp.GetClause(ref s, ref f, ref w, ref g, ref h, ref o), sp.Error);
 		Assert.Equal(new[] { select, "orders o", "o.id > 1", "o.id, name", "COUNT(*) > 1", "name" }, new[] { s, f, w, g, h, o });
+		Assert.True(sp.ParseSQL("SELECT name FROM orders GROUP BY name having COUNT(*) > 1", db), sp.Error);
+		Assert.True(sp.GetClause(ref s, ref f, ref w, ref g, ref h, ref o), sp.Error);
+		Assert.Equal(("", "COUNT(*) > 1"), (w, h));
 	}
 
 	[Theory, MemberData(nameof(Databases))]

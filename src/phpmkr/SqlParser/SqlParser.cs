@@ -287,7 +287,7 @@ namespace DORLERO
 					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/Table_sourcesContext") as XmlElement;
 					if (elem != null)
 						from = elem.GetAttribute("value");
-					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/Search_conditionContext") as XmlElement;
+					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/TerminalNodeImpl[translate(@value, 'where', 'WHERE') = 'WHERE']/following-sibling::Search_conditionContext[1]") as XmlElement;
 					if (elem != null)
 						where = elem.GetAttribute("value");
 					list = _xml.SelectNodes("//Query_expressionContext/Query_specificationContext/Group_by_itemContext");

@@ -169,6 +169,7 @@ namespace DORLERO
 		{
 			Error = "";
 			_sql = sql;
+			_result = null;
 			_columns = null;
 			DbType = dbType;
 			ICharStream stream = CharStreams.fromString(_sql);

@@ -1210,7 +1210,7 @@ WHERE f_table_schema = " + QuotedStr(schema, "'") + " AND f_table_name = " + Quo
                             if ((string)drTrg["TRIGGER_TYPE"] == "COMPOUND")
                                 trgBody = Extract(trgBody, "BEFORE EACH ROW IS", "END BEFORE EACH ROW");
                             var trgBody2 = trgBody.ToLower();
-                            if (trgBody2.Contains(".nextval") && (trgBody2.Contains(":new." + field.Name) || trgBody2.Contains(":new." + QuotedName(field.Name)))) {
+                            if (trgBody2.Contains(".nextval") && (trgBody2.Contains(":new." + field.Name.ToLower()) || trgBody2.Contains(":new." + QuotedName(field.Name).ToLower()))) {
                                 var match = Regex.Match(trgBody, @"[=\s]((\S+)\.nextval)[\s;]", RegexOptions.IgnoreCase);
                                 if (match.Success) {
                                     field.AutoIncrement = true;

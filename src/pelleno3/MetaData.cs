@@ -403,7 +403,7 @@ namespace DORLERO
                 case "System.Double":
                     return OleDbType.Double;
                 case "System.DateTime":
-                    return OleDbType.DBDate;
+                    return OleDbType.DBTimeStamp;
                 case "System.Guid":
                     return OleDbType.Guid;
                 case "System.Byte[]":

@@ -240,7 +240,7 @@ namespace DORLERO
             }
             else if (Index is Int16 || Index is int)
             {
-                int i = (int)Index;
+                int i = Convert.ToInt32(Index);
                 return ((i < 1 || i > TableCount) ? false : true);
             }
             return false;
@@ -256,7 +256,7 @@ namespace DORLERO
             }
             else if (Index is Int16 || Index is int)
             {
-                int i = (int)Index;
+                int i = Convert.ToInt32(Index);
                 if (i > 0 && i <= TableCount)
                 {
                     AGPTable tbl = _Tables.ElementAt(i - 1);
@@ -284,7 +284,7 @@ namespace DORLERO
             if (Index is string)
                 return TableItem((string)Index);
             else if (Index is Int16 || Index is int)
-                return TableItem((int)Index);
+                return TableItem(Convert.ToInt32(Index));
             else
                 return null;
         }
@@ -320,7 +320,7 @@ namespace DORLERO
             if (Index is string)
                 SetTableItem((string)Index);
             else if (Index is Int16 || Index is int)
-                SetTableItem((int)Index);
+                SetTableItem(Convert.ToInt32(Index));
 
         }
 

@@ -379,7 +379,7 @@ namespace DORLERO {
     LinkDB.DBVar = sDBID;
     if (sDbType == "ODBC") {
       if (string.IsNullOrEmpty(sDbName)) sDbName = "ODBC";
-      sConnStr = "dsn=" + sDbName + ";uid=" + sUID + ";pwd=" + sPwd; 
+      if (string.IsNullOrEmpty(sConnStr)) sConnStr = "dsn=" + sDbName + ";uid=" + sUID + ";pwd=" + sPwd; 
     }
 
     AGPDatabase TempDB = new AGPDatabase();

@@ -1023,10 +1023,11 @@ namespace DORLERO {
   public string LoadDatabaseNames(string sDbType, string sHost, string sPort, string sUID, string sPwd, string sSID, string sMethod, string sUrl, string sEncoding, string sOptions = "")
   {
     Project.ProjErr = string.Empty;
+    MetaData dbMeta = null;
     try
     {
       sMethod = string.IsNullOrEmpty(sMethod) ? "DIRECT" : sMethod;
-      var dbMeta = new MetaData();
+      dbMeta = new MetaData();
       var serverType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
       dbMeta.ServerType = serverType;
       var quoteChr = QuoteChr(sDbType, sMethod);
@@ -1043,6 +1044,7 @@ namespace DORLERO {
     }
     catch (Exception e)
     {
+      dbMeta?.Dispose();
       Project.ProjErr = e.Message;
       return string.Empty;
     }

@@ -1051,7 +1051,7 @@ namespace DORLERO {
   }
 
   /// <summary>
-  /// Load Database (MySQL, PostgreSQL, ODBC)
+  /// Load Database (MySQL, PostgreSQL)
   /// </summary>
   /// <remarks>
   /// <para>This action loads all the tables with their structures defined.</para>
@@ -1077,6 +1077,7 @@ namespace DORLERO {
           }
           break;
         default:
+          Project.ProjErr = "Invalid database type specified.";
           return;
       }
     }

@@ -1120,6 +1120,7 @@ namespace DORLERO {
       Microsoft.Win32.RegistryKey rsk = rk.OpenSubKey(strExtensions);
       if (rsk == null) return;
       string e = rsk.GetValue("", string.Empty).ToString();
+      rsk.Close();
       if (!string.IsNullOrEmpty(e))
       {
         string[] arext = e.Split(',');

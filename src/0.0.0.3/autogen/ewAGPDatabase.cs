@@ -505,6 +505,7 @@ namespace DORLERO
                         }
                     }
                 }
+                rkSub.Close();
             }
         }
         // Methods

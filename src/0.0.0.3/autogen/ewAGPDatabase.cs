@@ -705,7 +705,9 @@ namespace DORLERO
                                     sTableName = sTableName.ToLowerInvariant();
                                 }
                             }
-                            arTables = new List<SqlTable> { dbTable };
+                            if (dbTable == null)
+                                AGPVars.PROJ.ProjErr = "Table '" + sTableName + "' not found.";
+                            arTables = dbTable == null ? new List<SqlTable>() : new List<SqlTable> { dbTable };
                             iTables = arTables.Count;
                         }
                         else if (bInit)

@@ -621,10 +621,11 @@ namespace DORLERO
                 AGPVars._STATUS.ShowProgress("");
             // ---------- DYN-DB@020412
 
+            MetaData myDB = null;
             try
             {
                 #region --------- Load
-                MetaData myDB = new MetaData();
+                myDB = new MetaData();
                 sMethod = string.IsNullOrEmpty(sMethod) ? "DIRECT" : sMethod;
                 string sServerType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
                 myDB.ServerType = sServerType;
@@ -847,7 +848,9 @@ namespace DORLERO
             }
             catch (Exception exc)
             {
+                myDB?.Dispose();
                 if (bInit) AGPVars._STATUS.CloseStatus();
+                else if (bLoadSingleTable) AGPVars._STATUS.CloseProgress();
                 AGPVars.PROJ.ProjErr = exc.Message;
                 return 3;
             }

@@ -894,6 +894,7 @@ namespace DORLERO
                             break;
                         }
                     }
+                    key.Close();
                 }
                 return retStr;
             }

@@ -906,9 +906,10 @@ namespace DORLERO
 
         public int LoadewCustomView(string sHost, string sDbName, string sDbType, string sUID, string sPwd, string sPort, string sSID, string sMethod, string sUrl, string sEncoding, string sTableName, string sSQL, string sOptions = "")
         {
+            MetaData myDB = null;
             try
             {
-                MetaData myDB = new MetaData();
+                myDB = new MetaData();
                 string sServerType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
                 myDB.ServerType = sServerType;
                 string sDBSchema = string.Empty;
@@ -933,18 +934,21 @@ namespace DORLERO
                         {
                             _Tables.Remove(tbl);
                             myDB.UnLoadDb();
+                            myDB.Dispose();
                             return 1;
                         }
                         if (ewCheckDuplicate(dbTable) > 0)
                         {
                             _Tables.Remove(tbl);
                             myDB.UnLoadDb();
+                            myDB.Dispose();
                             return 2;
                         }
                         tbl.TblCustomSQL = sSQL;
                         tbl.Load_ewDB(dbTable);
                         tbl.TblType = "CUSTOMVIEW";
                         myDB.UnLoadDb();
+                        myDB.Dispose();
                         return 0;
                     }
                     else
@@ -963,6 +967,7 @@ namespace DORLERO
             }
             catch (Exception exc)
             {
+                myDB?.Dispose();
                 AGPVars.PROJ.ProjErr = exc.Message;
                 return 3;
             }

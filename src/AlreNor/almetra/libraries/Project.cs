@@ -610,6 +610,7 @@ namespace DORLERO
 			Application.DoEvents();
 			if (!this.Project.DB.AddTable(sTableName))
 			{
+				this.Progress.CloseStatus();
 				return false;
 			}
 			AGPTable reportTable = this.Project.DB.TableItem(sTableName);

@@ -212,6 +212,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal("Load link table 'nothing' (dbid: '" + id + "') failed.", agp.ProjErr);
         agp.LoadLinkTable(id, "orders", "link_orders");
         Assert.Equal("Table 'link_orders' already exists.", agp.ProjErr);
+        agp.LoadLinkTable(id, "orders", "Customers"); // a table's name in other case
+        Assert.Equal(("Table 'Customers' already exists.", "TABLE"), (agp.ProjErr, Table(agp, "customers").TblType));
 
         // a field gone from the project comes back from the link database
         lo.DeleteField("amount");
@@ -272,6 +274,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.False(sales.FieldItem("amount").FldEdit);
         Assert.False(agp.LoadReport("sales", "orders"));
         Assert.Equal("Table/View sales already exists.", agp.ProjErr);
+        Assert.False(agp.LoadReport("Customers", "orders")); // a table's name in other case
+        Assert.Equal("TABLE", Table(agp, "customers").TblType);
         Assert.False(agp.LoadReport("lost", "nothing"));
         Assert.Equal("Table/View nothing not exist or loaded.", agp.ProjErr);
 

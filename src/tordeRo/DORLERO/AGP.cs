@@ -555,7 +555,7 @@ namespace DORLERO {
       return;
     }
 
-    if (Project.DB.TableExist(sProjTableName))
+    if (Project.DB._Tables.Exists(t => t.TblName.Equals(sProjTableName, StringComparison.InvariantCultureIgnoreCase)))
     {
       Project.ProjErr = "Table '" + sProjTableName + "' already exists.";
       return;

@@ -591,7 +591,7 @@ namespace DORLERO
 				this.Project.ProjErr = "Database not loaded.";
 				return false;
 			}
-			if (this.Project.DB.TableExist(sTableName))
+			if (this.Project.DB._Tables.Exists(t => t.TblName.Equals(sTableName, StringComparison.InvariantCultureIgnoreCase)))
 			{
 				this.Project.ProjErr = "Table/View " + sTableName + " already exists.";
 				return false;

@@ -129,7 +129,8 @@ namespace DORLERO
         }
         protected List<Dictionary<string, object>> ReadAll(string sql)
         {
-            using (var rs = new UniCommand(sql, Connection).ExecuteReader())
+            using (var cmd = new UniCommand(sql, Connection))
+            using (var rs = cmd.ExecuteReader())
                 return DataReaderToDictionary(rs);
         }
 

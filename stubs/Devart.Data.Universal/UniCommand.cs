@@ -1,5 +1,6 @@
 // Stands in for Devart.Data.Universal.UniCommand (Devart dotConnect Universal, commercial, not available here):
 // runs SQL on the provider connection inside a UniConnection.
+using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
@@ -8,7 +9,7 @@ using Npgsql;
 
 namespace Devart.Data.Universal
 {
-    public class UniCommand
+    public class UniCommand : IDisposable
     {
         readonly UniConnection _connection;
         readonly DbCommand _command;
@@ -36,5 +37,7 @@ namespace Devart.Data.Universal
         {
             return _command.ExecuteNonQuery();
         }
+
+        public void Dispose() => _command.Dispose();
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using DORLERO;
+using Microsoft.Data.Sqlite;
 using MySqlConnector;
 using Npgsql;
 using Xunit;
@@ -143,6 +144,7 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal("CONCAT('x', amount)", Table(agp, "orders").FieldItem("twice").FldSQL);
         Assert.False(agp.ChangeCustomField("orders", "twice", "no_such_column"));
         Assert.Contains("no_such_column", agp.ProjErr);
+        Assert.Equal("CONCAT('x', amount)", Table(agp, "orders").FieldItem("twice").FldSQL); // the working SQL kept
         Assert.True(agp.UnloadCustomField("orders", "twice"), agp.ProjErr);
         Assert.Equal(new[] { "id", "customer_id", "amount", "ordered", "customer_name" }, Fields(agp, "orders"));
     }
@@ -158,6 +160,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal(("customers", "city"), (v.FieldItem("city").FldSourceTable, v.FieldItem("city").FldSourceField));
         agp.LoadCustomView("order_list", ViewSql, false);
         Assert.Equal("Table/View order_list already exists.", agp.ProjErr);
+        agp.LoadCustomView("Orders", "SELECT nothing FROM orders", false); // a table's name in other case, failing SQL
+        Assert.Equal(new[] { "id", "customer_id", "amount", "ordered" }, Fields(agp, "orders"));
         agp.LoadCustomView("empty", "", false);
         Assert.Equal("Table 'agp_i10.empty' doesn't exist", agp.ProjErr);
 
@@ -208,6 +212,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.Equal("Load link table 'nothing' (dbid: '" + id + "') failed.", agp.ProjErr);
         agp.LoadLinkTable(id, "orders", "link_orders");
         Assert.Equal("Table 'link_orders' already exists.", agp.ProjErr);
+        agp.LoadLinkTable(id, "orders", "Customers"); // a table's name in other case
+        Assert.Equal(("Table 'Customers' already exists.", "TABLE"), (agp.ProjErr, Table(agp, "customers").TblType));
 
         // a field gone from the project comes back from the link database
         lo.DeleteField("amount");
@@ -222,6 +228,21 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.False(agp.Project.DB.TableExist("link_orders") || agp.Project.DB.TableExist("link_customers"));
         Assert.False(agp.UnloadLinkDB(id));
         Assert.Equal("Link Database with id '" + id + "' not found", agp.ProjErr);
+    }
+
+    [Fact]
+    public void CustomFieldOnSqliteLinkTable()
+    {
+        TestEnv.WithSqlite(out string file);
+        using (var cn = new SqliteConnection("Data Source=" + file))
+        {
+            cn.Open();
+            new SqliteCommand("INSERT INTO orders (customer_id, amount) VALUES (1, 2.5)", cn).ExecuteNonQuery();
+        }
+        var agp = MySql();
+        agp.LoadLinkTable(agp.LoadLinkDb("shop", "SQLITE", file, file, false, "", "", "", "", "", "", "", "", "", "utf8"), "orders", "link_orders");
+        Assert.True(agp.LoadCustomField("link_orders", "twice", "amount * 2"), agp.ProjErr);
+        Assert.Equal(5, Table(agp, "link_orders").FieldItem("twice").FldType); // double, as SQLite tells from a row
     }
 
     // an extension with a chart attribute, in the extensions folder the registry names
@@ -253,6 +274,8 @@ public class DatabaseJobTests : IClassFixture<DatabaseJobFixture>
         Assert.False(sales.FieldItem("amount").FldEdit);
         Assert.False(agp.LoadReport("sales", "orders"));
         Assert.Equal("Table/View sales already exists.", agp.ProjErr);
+        Assert.False(agp.LoadReport("Customers", "orders")); // a table's name in other case
+        Assert.Equal("TABLE", Table(agp, "customers").TblType);
         Assert.False(agp.LoadReport("lost", "nothing"));
         Assert.Equal("Table/View nothing not exist or loaded.", agp.ProjErr);
 

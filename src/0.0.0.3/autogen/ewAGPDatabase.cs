@@ -240,7 +240,7 @@ namespace DORLERO
             }
             else if (Index is Int16 || Index is int)
             {
-                int i = (int)Index;
+                int i = Convert.ToInt32(Index);
                 return ((i < 1 || i > TableCount) ? false : true);
             }
             return false;
@@ -256,7 +256,7 @@ namespace DORLERO
             }
             else if (Index is Int16 || Index is int)
             {
-                int i = (int)Index;
+                int i = Convert.ToInt32(Index);
                 if (i > 0 && i <= TableCount)
                 {
                     AGPTable tbl = _Tables.ElementAt(i - 1);
@@ -284,7 +284,7 @@ namespace DORLERO
             if (Index is string)
                 return TableItem((string)Index);
             else if (Index is Int16 || Index is int)
-                return TableItem((int)Index);
+                return TableItem(Convert.ToInt32(Index));
             else
                 return null;
         }
@@ -320,7 +320,7 @@ namespace DORLERO
             if (Index is string)
                 SetTableItem((string)Index);
             else if (Index is Int16 || Index is int)
-                SetTableItem((int)Index);
+                SetTableItem(Convert.ToInt32(Index));
 
         }
 
@@ -505,6 +505,7 @@ namespace DORLERO
                         }
                     }
                 }
+                rkSub.Close();
             }
         }
         // Methods
@@ -620,10 +621,11 @@ namespace DORLERO
                 AGPVars._STATUS.ShowProgress("");
             // ---------- DYN-DB@020412
 
+            MetaData myDB = null;
             try
             {
                 #region --------- Load
-                MetaData myDB = new MetaData();
+                myDB = new MetaData();
                 sMethod = string.IsNullOrEmpty(sMethod) ? "DIRECT" : sMethod;
                 string sServerType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
                 myDB.ServerType = sServerType;
@@ -704,7 +706,9 @@ namespace DORLERO
                                     sTableName = sTableName.ToLowerInvariant();
                                 }
                             }
-                            arTables = new List<SqlTable> { dbTable };
+                            if (dbTable == null)
+                                AGPVars.PROJ.ProjErr = "Table '" + sTableName + "' not found.";
+                            arTables = dbTable == null ? new List<SqlTable>() : new List<SqlTable> { dbTable };
                             iTables = arTables.Count;
                         }
                         else if (bInit)
@@ -844,7 +848,9 @@ namespace DORLERO
             }
             catch (Exception exc)
             {
+                myDB?.Dispose();
                 if (bInit) AGPVars._STATUS.CloseStatus();
+                else if (bLoadSingleTable) AGPVars._STATUS.CloseProgress();
                 AGPVars.PROJ.ProjErr = exc.Message;
                 return 3;
             }
@@ -888,6 +894,7 @@ namespace DORLERO
                             break;
                         }
                     }
+                    key.Close();
                 }
                 return retStr;
             }
@@ -899,9 +906,10 @@ namespace DORLERO
 
         public int LoadewCustomView(string sHost, string sDbName, string sDbType, string sUID, string sPwd, string sPort, string sSID, string sMethod, string sUrl, string sEncoding, string sTableName, string sSQL, string sOptions = "")
         {
+            MetaData myDB = null;
             try
             {
-                MetaData myDB = new MetaData();
+                myDB = new MetaData();
                 string sServerType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
                 myDB.ServerType = sServerType;
                 string sDBSchema = string.Empty;
@@ -916,7 +924,7 @@ namespace DORLERO
                 //u041210 - begin --------------------
                 if (string.IsNullOrEmpty(AGPVars.PROJ.ProjErr))
                 {
-                    if (AddTable(sTableName))
+                    if (string.IsNullOrEmpty(TableExistWithDifferentCase(sTableName)) && AddTable(sTableName))
                     {
                         AGPTable tbl = TableItem(sTableName);
                         tbl.TblLoaded = true; // required for Property grid
@@ -926,18 +934,21 @@ namespace DORLERO
                         {
                             _Tables.Remove(tbl);
                             myDB.UnLoadDb();
+                            myDB.Dispose();
                             return 1;
                         }
                         if (ewCheckDuplicate(dbTable) > 0)
                         {
                             _Tables.Remove(tbl);
                             myDB.UnLoadDb();
+                            myDB.Dispose();
                             return 2;
                         }
                         tbl.TblCustomSQL = sSQL;
                         tbl.Load_ewDB(dbTable);
                         tbl.TblType = "CUSTOMVIEW";
                         myDB.UnLoadDb();
+                        myDB.Dispose();
                         return 0;
                     }
                     else
@@ -956,6 +967,7 @@ namespace DORLERO
             }
             catch (Exception exc)
             {
+                myDB?.Dispose();
                 AGPVars.PROJ.ProjErr = exc.Message;
                 return 3;
             }

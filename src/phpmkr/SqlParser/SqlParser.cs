@@ -169,6 +169,7 @@ namespace DORLERO
 		{
 			Error = "";
 			_sql = sql;
+			_result = null;
 			_columns = null;
 			DbType = dbType;
 			ICharStream stream = CharStreams.fromString(_sql);
@@ -253,7 +254,7 @@ namespace DORLERO
 							return true;
 					}
 					else if (_parserType == ParserType.Sqlite) {
-						if (_xml.SelectNodes("//Sql_stmt_listContext").Count > 1 && _xml.SelectNodes("//TerminalNodeImpl").Cast<XmlElement>().Any(el => el.GetAttribute("value").ToUpper() == "UNION"))
+						if (_xml.SelectNodes("//Select_stmtContext/Select_coreContext").Count > 1 && _xml.SelectNodes("//TerminalNodeImpl").Cast<XmlElement>().Any(el => el.GetAttribute("value").ToUpper() == "UNION"))
 							return true;
 					}
 				} catch (Exception e) {
@@ -287,7 +288,7 @@ namespace DORLERO
 					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/Table_sourcesContext") as XmlElement;
 					if (elem != null)
 						from = elem.GetAttribute("value");
-					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/Search_conditionContext") as XmlElement;
+					elem = _xml.SelectSingleNode("//Query_expressionContext/Query_specificationContext/TerminalNodeImpl[translate(@value, 'where', 'WHERE') = 'WHERE']/following-sibling::Search_conditionContext[1]") as XmlElement;
 					if (elem != null)
 						where = elem.GetAttribute("value");
 					list = _xml.SelectNodes("//Query_expressionContext/Query_specificationContext/Group_by_itemContext");

@@ -379,7 +379,7 @@ namespace DORLERO {
     LinkDB.DBVar = sDBID;
     if (sDbType == "ODBC") {
       if (string.IsNullOrEmpty(sDbName)) sDbName = "ODBC";
-      sConnStr = "dsn=" + sDbName + ";uid=" + sUID + ";pwd=" + sPwd; 
+      if (string.IsNullOrEmpty(sConnStr)) sConnStr = "dsn=" + sDbName + ";uid=" + sUID + ";pwd=" + sPwd; 
     }
 
     AGPDatabase TempDB = new AGPDatabase();
@@ -555,7 +555,7 @@ namespace DORLERO {
       return;
     }
 
-    if (Project.DB.TableExist(sProjTableName))
+    if (Project.DB._Tables.Exists(t => t.TblName.Equals(sProjTableName, StringComparison.InvariantCultureIgnoreCase)))
     {
       Project.ProjErr = "Table '" + sProjTableName + "' already exists.";
       return;
@@ -734,12 +734,12 @@ namespace DORLERO {
     }
     else
     {
-      wrkstr = AGPVars.QuotedName(t.TblName, sqs, sqe);
+      wrkstr = AGPVars.QuotedName(ldb != null ? t.LinkTableName : t.TblName, sqs, sqe);
       if (!string.IsNullOrEmpty(t.TblSchema)) wrkstr = AGPVars.QuotedName(t.TblSchema, sqs, sqe) + "." + wrkstr;
     }
     if (string.IsNullOrEmpty(sSQL)) sSQL = "''";
     wrkstr = "SELECT " + sSQL + " AS " + AGPVars.QuotedName(sFieldName, sqs, sqe) + " FROM " + wrkstr;
-    if (Project.DB.DBType?.ToUpperInvariant() == "SQLITE") wrkstr += " LIMIT 1"; else wrkstr += " WHERE 0=1";
+    if ((ldb?.DBType ?? Project.DB.DBType)?.ToUpperInvariant() == "SQLITE") wrkstr += " LIMIT 1"; else wrkstr += " WHERE 0=1";
     AGPDatabase db = new AGPDatabase();
     int nLoadResult = 0;
     if (t.TblType == "LINKTABLE")
@@ -848,9 +848,9 @@ namespace DORLERO {
     {
       // Try with brackets
       string sql = "(" + sSQL + ")";
-      f.FldSQL = sql;
       if (LoadCustomFieldAttr(f, sTableName, sFieldName, sql))
       {
+        f.FldSQL = sql;
         f.LoadFldDefault();
         Project.ProjErr = string.Empty;
         Project.DB.SetTableItem(t.TblName);
@@ -1023,10 +1023,11 @@ namespace DORLERO {
   public string LoadDatabaseNames(string sDbType, string sHost, string sPort, string sUID, string sPwd, string sSID, string sMethod, string sUrl, string sEncoding, string sOptions = "")
   {
     Project.ProjErr = string.Empty;
+    MetaData dbMeta = null;
     try
     {
       sMethod = string.IsNullOrEmpty(sMethod) ? "DIRECT" : sMethod;
-      var dbMeta = new MetaData();
+      dbMeta = new MetaData();
       var serverType = sDbType.ToUpperInvariant() == "CONNECTIONSTRING" ? "ODBC" : sDbType;
       dbMeta.ServerType = serverType;
       var quoteChr = QuoteChr(sDbType, sMethod);
@@ -1043,13 +1044,14 @@ namespace DORLERO {
     }
     catch (Exception e)
     {
+      dbMeta?.Dispose();
       Project.ProjErr = e.Message;
       return string.Empty;
     }
   }
 
   /// <summary>
-  /// Load Database (MySQL, PostgreSQL, ODBC)
+  /// Load Database (MySQL, PostgreSQL)
   /// </summary>
   /// <remarks>
   /// <para>This action loads all the tables with their structures defined.</para>
@@ -1075,6 +1077,7 @@ namespace DORLERO {
           }
           break;
         default:
+          Project.ProjErr = "Invalid database type specified.";
           return;
       }
     }
@@ -1117,6 +1120,7 @@ namespace DORLERO {
       Microsoft.Win32.RegistryKey rsk = rk.OpenSubKey(strExtensions);
       if (rsk == null) return;
       string e = rsk.GetValue("", string.Empty).ToString();
+      rsk.Close();
       if (!string.IsNullOrEmpty(e))
       {
         string[] arext = e.Split(',');

@@ -136,6 +136,8 @@ public class GitTests : IDisposable
             Assert.StartsWith("Error in repository 'shop_", agp.ProjErr);
             Assert.False(agp.PullProjectFromGit(file));
             Assert.StartsWith("Error in repository 'shop_", agp.ProjErr);
+            Assert.False(agp.PushProjectToGit(file));
+            Assert.StartsWith("Error in repository 'shop_", agp.ProjErr);
             agp.Project.GitRemoteUrl = server.Root;
             Assert.False(agp.PushProjectToGit(file));
             Assert.Equal("Remote Git URL is invalid", agp.ProjErr);

@@ -580,49 +580,49 @@ namespace DORLERO
                 string remoteName = GetGitRemoteName(Project.GitRemoteUrl);
                 using (var repository = new LibGit2Sharp.Repository(repo))
                 {
-                    bool hasRemoteBranch = HasRemoteBranch(repository, branchName);
-                    var remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
-                    if (remote == null)
+                    try
                     {
-                        repository.Network.Remotes.Add(remoteName, Project.GitRemoteUrl);
-                        remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
-                    }
-                    var branch = LibGit2Sharp.Commands.Checkout(repository, branchName);
+                        bool hasRemoteBranch = HasRemoteBranch(repository, branchName);
+                        var remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
+                        if (remote == null)
+                        {
+                            repository.Network.Remotes.Add(remoteName, Project.GitRemoteUrl);
+                            remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
+                        }
+                        var branch = LibGit2Sharp.Commands.Checkout(repository, branchName);
 
-                    // Update remote
-                    repository.Branches.Update(branch,
-                        b => b.UpstreamBranch = "refs/heads/" + branchName,
-                        b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
+                        // Update remote
+                        repository.Branches.Update(branch,
+                            b => b.UpstreamBranch = "refs/heads/" + branchName,
+                            b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
 
-                    // Force fetch
-                    string fetchRefSpec1 = "+refs/heads/" + branchName; // Force
-                    var fetchOpts = new LibGit2Sharp.FetchOptions();
-                    fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
-                    {
-                        Username = Project.GitUserName,
-                        Password = Project.GitPassword
-                    };
-                    repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
-
-                    // Check if any new commits
-                    if (branch.TrackingDetails.AheadBy == 0)
-                    {
-                        Progress.CloseStatus();
-                        return true;
-                    }
-
-                    // Force push
-                    var options = new LibGit2Sharp.PushOptions()
-                    {
-                        CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
+                        // Force fetch
+                        string fetchRefSpec1 = "+refs/heads/" + branchName; // Force
+                        var fetchOpts = new LibGit2Sharp.FetchOptions();
+                        fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
                         {
                             Username = Project.GitUserName,
                             Password = Project.GitPassword
+                        };
+                        repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
+
+                        // Check if any new commits
+                        if (branch.TrackingDetails.AheadBy == 0)
+                        {
+                            Progress.CloseStatus();
+                            return true;
                         }
-                    };
-                    string refSpec = "+refs/heads/" + branchName; // Force
-                    try
-                    {
+
+                        // Force push
+                        var options = new LibGit2Sharp.PushOptions()
+                        {
+                            CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
+                            {
+                                Username = Project.GitUserName,
+                                Password = Project.GitPassword
+                            }
+                        };
+                        string refSpec = "+refs/heads/" + branchName; // Force
                         repository.Network.Push(remote, refSpec, options);
                     }
                     catch (LibGit2Sharp.LibGit2SharpException ex)

@@ -84,6 +84,10 @@ public class StartTests
         Assert.Contains("STARTS WITH", agp.FldSrchOprs(202)); // string
         Assert.Equal("USER SELECT\r\n=\r\n<>\r\n<\r\n<=\r\n>\r\n>=\r\nBETWEEN", agp.FldSrchOprs(3)); // integer
         Assert.Equal(TestEnv.App, agp.ReadRegValue("HKCU", TestEnv.General, "InstallPath"));
+        var ext = TestEnv.TempDir(); // the first extension folder set: the root that custom view/edit tags use
+        TestEnv.SetReg(@"Software\PHPMaker\24\Extensions", "SourceFolder", ext);
+        Assert.Equal(ext, common.GetCustomViewTagRootFolder());
+        TestEnv.SetReg(@"Software\PHPMaker\24\Extensions", "SourceFolder", "");
     }
 
     [Fact]

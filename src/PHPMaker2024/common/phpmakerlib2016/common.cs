@@ -448,7 +448,7 @@ namespace DORLERO
 				if (!string.IsNullOrEmpty(val)) {
 					string extFolder = GetScopedFolder(val, xmlFile);
 					string xmlPath = CombinePath(extFolder, xmlFile);
-					if (!string.IsNullOrEmpty(extFolder) && File.Exists(xmlPath)) {
+					if (!string.IsNullOrEmpty(extFolder) && (string.IsNullOrEmpty(xmlFile) ? Directory.Exists(xmlPath) : File.Exists(xmlPath))) {
 						break; // Found
 					}
 				}
@@ -499,7 +499,7 @@ namespace DORLERO
 		// 3. Check name attribute
 		// 4. If matches, return $extFolder only (i.e. E:/Documents/PHPMaker 2024/extensions/scoped-folder)
 		internal static string GetScopedFolder(string extFolder, string xmlFile) {
-			if (Directory.Exists(extFolder)) {
+			if (Directory.Exists(extFolder) && !string.IsNullOrEmpty(xmlFile)) {
 				var files = Directory.GetFiles(extFolder, xmlFile, SearchOption.AllDirectories);
 				foreach (var file in files) {
 					if (File.Exists(file)) {

@@ -96,10 +96,10 @@ namespace DORLERO
             }
         }
 
-        // Escape backslash in pattern
+        // Escape regular expression characters in pattern
         private string EscapeRegEx(string sPattern)
         {
-            return sPattern.Replace("\\", "\\\\");
+            return Regex.Escape(sPattern);
         }
 
         // Set up view edit templates
@@ -239,7 +239,7 @@ namespace DORLERO
 
                 if (IsSubDir(repo, folder))
                 {
-                    relPath = folder.Substring(common.IncludeTrailingDelimiter(relPath).Length);
+                    relPath = folder.Substring(common.IncludeTrailingDelimiter(repo).Length);
                     relFilePath = relPath + "/" + fileName;
                 }
 
@@ -343,7 +343,7 @@ namespace DORLERO
                     };
                     if (commitId?.ToLower() == "head")
                     {
-                        LibGit2Sharp.Commands.Checkout(repository, br);
+                        LibGit2Sharp.Commands.Checkout(repository, br, mksWriteable);
                     }
                     else
                     {
@@ -361,11 +361,17 @@ namespace DORLERO
                             Progress.CloseStatus();
                             return false;
                         }
-                        LibGit2Sharp.Commands.Checkout(repository, cc);
+                        LibGit2Sharp.Commands.Checkout(repository, cc, mksWriteable);
                     }
-                    File.Copy(filePath, projFile, true);
-                    if (commitId?.ToLower() != "head")
-                        LibGit2Sharp.Commands.Checkout(repository, br);
+                    try
+                    {
+                        File.Copy(filePath, projFile, true);
+                    }
+                    finally
+                    {
+                        if (commitId?.ToLower() != "head")
+                            LibGit2Sharp.Commands.Checkout(repository, br);
+                    }
                 }
 
                 Progress.CloseStatus();

@@ -139,14 +139,17 @@ namespace DORLERO
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.WorkingDirectory = sDir;
             p.Start();
+            p.StandardInput.Close();
             string sOutput = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
+            p.Close();
             return sOutput;
         }
 
         private void CreateForm()
         {
             form = new WaitForm();
+            phWnd = form.Handle.ToInt32();
             form.Width = 500;
             form.Text = AGPVars.ProductDispName;
             splasher = new Splasher(form);

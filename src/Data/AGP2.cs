@@ -80,7 +80,7 @@ namespace DORLERO {
                         .EnumerateDirectories()
                         .AsParallel()
                         .SelectMany(di => di.EnumerateFiles("*.*", SearchOption.AllDirectories))
-                        .Count();
+                        .Count() + new DirectoryInfo(commonAppDataPath).EnumerateFiles().Count(); // and the files at its top
                     AGPVars.pdlg_file_count = 0;
                     AGPVars.pdlg_root_folder = commonAppDataPath;
                     CopyAllFilesAndFolders(commonAppDataPath, AGPVars.AppDataFolder, true);

@@ -205,7 +205,7 @@ namespace DORLERO
 
 		internal static string ewZeroPad(string m, int t)
 		{
-			return new string('0', t - m.Length) + m;
+			return (m.Length >= t) ? m : new string('0', t - m.Length) + m;
 		}
 
 		internal static string strfieldNameV(string v)

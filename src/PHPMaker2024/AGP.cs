@@ -96,10 +96,10 @@ namespace DORLERO
             }
         }
 
-        // Escape backslash in pattern
+        // Escape regular expression characters in pattern
         private string EscapeRegEx(string sPattern)
         {
-            return sPattern.Replace("\\", "\\\\");
+            return Regex.Escape(sPattern);
         }
 
         // Set up view edit templates
@@ -239,7 +239,7 @@ namespace DORLERO
 
                 if (IsSubDir(repo, folder))
                 {
-                    relPath = folder.Substring(common.IncludeTrailingDelimiter(relPath).Length);
+                    relPath = folder.Substring(common.IncludeTrailingDelimiter(repo).Length);
                     relFilePath = relPath + "/" + fileName;
                 }
 
@@ -343,7 +343,7 @@ namespace DORLERO
                     };
                     if (commitId?.ToLower() == "head")
                     {
-                        LibGit2Sharp.Commands.Checkout(repository, br);
+                        LibGit2Sharp.Commands.Checkout(repository, br, mksWriteable);
                     }
                     else
                     {
@@ -361,11 +361,17 @@ namespace DORLERO
                             Progress.CloseStatus();
                             return false;
                         }
-                        LibGit2Sharp.Commands.Checkout(repository, cc);
+                        LibGit2Sharp.Commands.Checkout(repository, cc, mksWriteable);
                     }
-                    File.Copy(filePath, projFile, true);
-                    if (commitId?.ToLower() != "head")
-                        LibGit2Sharp.Commands.Checkout(repository, br);
+                    try
+                    {
+                        File.Copy(filePath, projFile, true);
+                    }
+                    finally
+                    {
+                        if (commitId?.ToLower() != "head")
+                            LibGit2Sharp.Commands.Checkout(repository, br);
+                    }
                 }
 
                 Progress.CloseStatus();
@@ -580,49 +586,49 @@ namespace DORLERO
                 string remoteName = GetGitRemoteName(Project.GitRemoteUrl);
                 using (var repository = new LibGit2Sharp.Repository(repo))
                 {
-                    bool hasRemoteBranch = HasRemoteBranch(repository, branchName);
-                    var remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
-                    if (remote == null)
+                    try
                     {
-                        repository.Network.Remotes.Add(remoteName, Project.GitRemoteUrl);
-                        remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
-                    }
-                    var branch = LibGit2Sharp.Commands.Checkout(repository, branchName);
+                        bool hasRemoteBranch = HasRemoteBranch(repository, branchName);
+                        var remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
+                        if (remote == null)
+                        {
+                            repository.Network.Remotes.Add(remoteName, Project.GitRemoteUrl);
+                            remote = repository.Network.Remotes.FirstOrDefault(r => r.Name == remoteName);
+                        }
+                        var branch = LibGit2Sharp.Commands.Checkout(repository, branchName);
 
-                    // Update remote
-                    repository.Branches.Update(branch,
-                        b => b.UpstreamBranch = "refs/heads/" + branchName,
-                        b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
+                        // Update remote
+                        repository.Branches.Update(branch,
+                            b => b.UpstreamBranch = "refs/heads/" + branchName,
+                            b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
 
-                    // Force fetch
-                    string fetchRefSpec1 = "+refs/heads/" + branchName; // Force
-                    var fetchOpts = new LibGit2Sharp.FetchOptions();
-                    fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
-                    {
-                        Username = Project.GitUserName,
-                        Password = Project.GitPassword
-                    };
-                    repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
-
-                    // Check if any new commits
-                    if (branch.TrackingDetails.AheadBy == 0)
-                    {
-                        Progress.CloseStatus();
-                        return true;
-                    }
-
-                    // Force push
-                    var options = new LibGit2Sharp.PushOptions()
-                    {
-                        CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
+                        // Force fetch
+                        string fetchRefSpec1 = "+refs/heads/" + branchName; // Force
+                        var fetchOpts = new LibGit2Sharp.FetchOptions();
+                        fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
                         {
                             Username = Project.GitUserName,
                             Password = Project.GitPassword
+                        };
+                        repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
+
+                        // Check if any new commits
+                        if (branch.TrackingDetails.AheadBy == 0)
+                        {
+                            Progress.CloseStatus();
+                            return true;
                         }
-                    };
-                    string refSpec = "+refs/heads/" + branchName; // Force
-                    try
-                    {
+
+                        // Force push
+                        var options = new LibGit2Sharp.PushOptions()
+                        {
+                            CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
+                            {
+                                Username = Project.GitUserName,
+                                Password = Project.GitPassword
+                            }
+                        };
+                        string refSpec = "+refs/heads/" + branchName; // Force
                         repository.Network.Push(remote, refSpec, options);
                     }
                     catch (LibGit2Sharp.LibGit2SharpException ex)

@@ -388,7 +388,7 @@ namespace DORLERO
                 return true;
             }
         }
-        private string TableExistWithDifferentCase(string Index)
+        internal string TableExistWithDifferentCase(string Index)
         {
             AGPTable tbl = _Tables.Find(delegate (AGPTable Tbl) { return Tbl.TblName.ToLowerInvariant() == Index.ToLowerInvariant(); });
             if (tbl != null)

@@ -555,7 +555,7 @@ namespace DORLERO {
       return;
     }
 
-    if (Project.DB._Tables.Exists(t => t.TblName.Equals(sProjTableName, StringComparison.InvariantCultureIgnoreCase)))
+    if (!string.IsNullOrEmpty(Project.DB.TableExistWithDifferentCase(sProjTableName)))
     {
       Project.ProjErr = "Table '" + sProjTableName + "' already exists.";
       return;

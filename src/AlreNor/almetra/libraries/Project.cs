@@ -591,7 +591,7 @@ namespace DORLERO
 				this.Project.ProjErr = "Database not loaded.";
 				return false;
 			}
-			if (this.Project.DB._Tables.Exists(t => t.TblName.Equals(sTableName, StringComparison.InvariantCultureIgnoreCase)))
+			if (!string.IsNullOrEmpty(this.Project.DB.TableExistWithDifferentCase(sTableName)))
 			{
 				this.Project.ProjErr = "Table/View " + sTableName + " already exists.";
 				return false;

@@ -11,17 +11,17 @@ namespace DORLERO
 	{
 		public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 		{
-			var list1 = (List<AGPExtension>)value;
-			Dictionary<string, object> dict1 = new Dictionary<string, object>();
-			foreach (AGPExtension ext in list1)
+			var exts = (List<AGPExtension>)value;
+			Dictionary<string, object> dictExts = new Dictionary<string, object>();
+			foreach (AGPExtension ext in exts)
 			{
-				var dict2 = new Dictionary<string, object>();
-				var values = ext.GetType().GetProperties();
-				foreach (var value2 in values)
+				var dictExt = new Dictionary<string, object>();
+				var propInfos = ext.GetType().GetProperties();
+				foreach (var propInfo in propInfos)
 				{
-					if (value2.Name.EndsWith("_Serialized") || value2.Name=="Template" || value2.Name=="Key") 
+					if (propInfo.Name.EndsWith("_Serialized") || propInfo.Name=="Template" || propInfo.Name=="Key") 
 						continue;
-					dict2.Add(value2.Name, value2.GetValue(ext, null));
+					dictExt.Add(propInfo.Name, propInfo.GetValue(ext, null));
 				}
 				if (ext.PROJ != null)
 				{
@@ -80,14 +80,14 @@ namespace DORLERO
 						}
 						dictProj.Add("Tables", dictTables);
 					}
-					dict2.Add("Project", dictProj);
+					dictExt.Add("Project", dictProj);
 				}
-				if (!dict1.ContainsKey(ext.Name))
-					dict1.Add(ext.Name, dict2);
+				if (!dictExts.ContainsKey(ext.Name))
+					dictExts.Add(ext.Name, dictExt);
 			}
 			var formatting = common.LoadRegValue("HKCU", common.reg_Section_Settings_General, "FormatJson");
 			bool formatJson = common.ConvertToBoolean(formatting);
-			var jsonStr = JsonConvert.SerializeObject(dict1, formatJson ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
+			var jsonStr = JsonConvert.SerializeObject(dictExts, formatJson ? Newtonsoft.Json.Formatting.Indented : Newtonsoft.Json.Formatting.None);
 			writer.WriteRawValue(jsonStr);
 		}
 

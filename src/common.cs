@@ -385,8 +385,7 @@ namespace DORLERO
 		}
 		// Remove / from path
 		internal static string ProperPathName(string str) {
-			var val = str.Replace("/", "").Replace(" ", "");
-			return val;
+			return str.Replace("/", "").Replace(" ", "");
 		}
 		// Create folder
 		internal static void ForceFolder(string sFolderName) {
@@ -799,16 +798,13 @@ namespace DORLERO
 
 		// Path function
 		internal static string GetFilePath(string sPath) {
-			string val = Path.GetDirectoryName(sPath);
-			return val;
+			return Path.GetDirectoryName(sPath);
 		}
 		internal static string GetFileName(string sPath) {
-			string val = Path.GetFileName(sPath);
-			return val;
+			return Path.GetFileName(sPath);
 		}
 		internal static string GetFileNameWithoutExtension(string sPath) {
-			string val = Path.GetFileNameWithoutExtension(sPath);
-			return val;
+			return Path.GetFileNameWithoutExtension(sPath);
 		}
 		internal static string GetFileExtension(string sPath) {
 			string val = Path.GetExtension(sPath);
@@ -1066,13 +1062,13 @@ namespace DORLERO
 
 		// Default report section permission
 		internal static string ReportSecDefault(string s) {
-			string[] aa = null, arrStr = (s ?? "").Split(';');
+			string[] items = null, arrStr = (s ?? "").Split(';');
 			for (int i = 0; i <= arrStr.GetUpperBound(0); i++) {
-				aa = (arrStr[i] ?? "").Split(',');
-				if (aa.GetUpperBound(0) >= 2) {
-					aa[2] = (Convert.ToInt32(double.Parse(aa[2])) & 8).ToString();
+				items = (arrStr[i] ?? "").Split(',');
+				if (items.GetUpperBound(0) >= 2) {
+					items[2] = (Convert.ToInt32(double.Parse(items[2])) & 8).ToString();
 				}
-				arrStr[i] = String.Join(",", aa);
+				arrStr[i] = String.Join(",", items);
 			}
 			return String.Join(";", arrStr);
 		}
@@ -1163,7 +1159,7 @@ namespace DORLERO
 			int lowAlpha_Bound = 97;
 			int highAlpha_Bound = 122;
 
-			int val = 16; // Length
+			int length = 16;
 
 			// Variables
 			string r = "";
@@ -1172,7 +1168,7 @@ namespace DORLERO
 			using (RandomNumberGenerator rand = RandomNumberGenerator.Create()) {
 
 				// Generate random number using target number formula
-				while (i != val) {
+				while (i != length) {
 					// Randomly choose which type
 					m = Convert.ToInt32(Math.Floor((double)9 * NextSecureDouble(rand) + (double)2));
 					if (m <= 3) {
@@ -1246,8 +1242,7 @@ namespace DORLERO
 				byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
 				passwordBytes = SHA256.Create().ComputeHash(passwordBytes);
 				byte[] bytesDecrypted = AesDecrypt(bytesToBeDecrypted, passwordBytes);
-				string result = Encoding.UTF8.GetString(bytesDecrypted);
-				return result;
+				return Encoding.UTF8.GetString(bytesDecrypted);
 			} catch (Exception) {
 				return input;
 			}
@@ -1258,7 +1253,6 @@ namespace DORLERO
 
 			// Fixed salt
 			byte[] bytesSalt = passwordBytes;
-			var trueEncrpytion = bytesToBeDecrypted;
 			using (MemoryStream ms = new MemoryStream()) {
 				using (RijndaelManaged AES = new RijndaelManaged()) {
 					AES.KeySize = 256;
@@ -1273,7 +1267,7 @@ namespace DORLERO
 					AES.Mode = CipherMode.CBC;
 
 					using (CryptoStream cs = new CryptoStream(ms, AES.CreateDecryptor(), CryptoStreamMode.Write)) {
-						cs.Write(trueEncrpytion, 0, trueEncrpytion.Length);
+						cs.Write(bytesToBeDecrypted, 0, bytesToBeDecrypted.Length);
 					}
 					decryptedBytes = ms.ToArray();
 				}

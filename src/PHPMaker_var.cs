@@ -142,7 +142,7 @@ namespace DORLERO
 				case 201:
 				case 202:
 				case 203:
-					return 3;
+					return EwBuildVars.FieldType.ftString;
 				case 11:
 					return 4;
 				case 72:
@@ -274,15 +274,15 @@ namespace DORLERO
 		internal static int DBMSType(string DBMSName)
 		{
 			if (DBMSName == "ACCESS" || DBMSName == "MS Jet")
-				return 1;
+				return EwBuildVars.DBType.MSAccess;
 			if (DBMSName.IndexOf("SQL", StringComparison.CurrentCultureIgnoreCase) >= 0 && DBMSName.IndexOf("Microsoft", StringComparison.CurrentCultureIgnoreCase) >= 0)
-				return 2;
+				return EwBuildVars.DBType.MSSQL;
 			if (DBMSName.IndexOf("MySQL", StringComparison.CurrentCultureIgnoreCase) >= 0)
-				return 3;
+				return EwBuildVars.DBType.MySQL;
 			if (DBMSName.IndexOf("ORA", StringComparison.CurrentCultureIgnoreCase) >= 0)
 				return 4;
 			if (DBMSName.IndexOf("PostgreSql", StringComparison.CurrentCultureIgnoreCase) >= 0)
-				return 5;
+				return EwBuildVars.DBType.PostgreSQL;
 			if (DBMSName.IndexOf("SQLITE", StringComparison.CurrentCultureIgnoreCase) >= 0)
 				return 6;
 			return 99;

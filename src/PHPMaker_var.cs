@@ -113,43 +113,43 @@ namespace DORLERO
 		{
 			switch (ftype)
 			{
-				case 2:
-				case 3:
-				case 16:
-				case 17:
-				case 18:
-				case 19:
-				case 20:
-				case 21:
+				case AGP.adSmallInt:
+				case AGP.adInteger:
+				case AGP.adTinyInt:
+				case AGP.adUnsignedTinyInt:
+				case AGP.adUnsignedSmallInt:
+				case AGP.adUnsignedInt:
+				case AGP.adBigInt:
+				case AGP.adUnsignedBigInt:
 					return 1;
-				case 4:
-				case 5:
-				case 6:
-				case 131:
-				case 139:
+				case AGP.adSingle:
+				case AGP.adDouble:
+				case AGP.adCurrency:
+				case AGP.adNumeric:
+				case AGP.adVarNumeric:
 					return 7;
-				case 7:
-				case 133:
-				case 134:
-				case 135:
+				case AGP.adDate:
+				case AGP.adDBDate:
+				case AGP.adDBTime:
+				case AGP.adDBTimeStamp:
 				case 145:
 				case 146:
 					return 2;
-				case 129:
-				case 130:
-				case 141:
-				case 200:
-				case 201:
-				case 202:
-				case 203:
+				case AGP.adChar:
+				case AGP.adWChar:
+				case AGP.adXml:
+				case AGP.adVarChar:
+				case AGP.adLongVarChar:
+				case AGP.adVarWChar:
+				case AGP.adLongVarWChar:
 					return EwBuildVars.FieldType.ftString;
-				case 11:
+				case AGP.adBoolean:
 					return 4;
-				case 72:
+				case AGP.adGUID:
 					return 5;
 				case 128:
-				case 204:
-				case 205:
+				case AGP.adVarBinary:
+				case AGP.adLongVarBinary:
 					return 6;
 			}
 			return 0;

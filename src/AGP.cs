@@ -120,9 +120,9 @@ namespace DORLERO {
             if (cv == -1) { // file version < project version
                 string sFile = common.CombinePath(themeFolder, "theme.diff");
                 if (File.Exists(sFile)) {
-                    string[] f = File.ReadAllLines(sFile);
-                    foreach (string i in f) {
-                        var match = Regex.Match(i, @"^(\+|-)\s+<style\s+id=""([\s\S]*?)""\s+value=""([\s\S]*?)""");
+                    string[] lines = File.ReadAllLines(sFile);
+                    foreach (string line in lines) {
+                        var match = Regex.Match(line, @"^(\+|-)\s+<style\s+id=""([\s\S]*?)""\s+value=""([\s\S]*?)""");
                         if (match.Success) {
                             string id = match.Groups[2].Value;
                             string value = WebUtility.HtmlDecode(match.Groups[3].Value);

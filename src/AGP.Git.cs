@@ -105,10 +105,10 @@ namespace DORLERO
         // Set up view edit templates
         private void SetupViewEditTemplates()
         {
-            foreach (AGPExtension fieldType in Project._Extensions) // Disable all view edit templates
+            foreach (AGPExtension extension in Project._Extensions) // Disable all view edit templates
             {
-                if (fieldType.IsViewTemplate) fieldType.Enabled = false;
-                if (fieldType.IsEditTemplate) fieldType.Enabled = false;
+                if (extension.IsViewTemplate) extension.Enabled = false;
+                if (extension.IsEditTemplate) extension.Enabled = false;
             }
             foreach (AGPTable table in Project.DB._Tables) // Enable view edit templates of fields
             {
@@ -156,10 +156,10 @@ namespace DORLERO
         private void RemoveViewEditTemplates()
         {
             var toRemove = new List<string>();
-            foreach (AGPExtension fieldType in Project._Extensions)
+            foreach (AGPExtension extension in Project._Extensions)
             {
-                if (fieldType.IsViewTemplate) toRemove.Add(fieldType.Name);
-                if (fieldType.IsEditTemplate) toRemove.Add(fieldType.Name);
+                if (extension.IsViewTemplate) toRemove.Add(extension.Name);
+                if (extension.IsEditTemplate) toRemove.Add(extension.Name);
             }
             foreach (string name in toRemove) Project.DeleteExtension(name);
         }
@@ -255,14 +255,14 @@ namespace DORLERO
                     Project._ProjectCommits.Clear();
                     foreach (var commit in repository.Commits.QueryBy(relFilePath).Select(x => x.Commit).Take(cnt))
                     {
-                        var commit2 = new AGProjectCommit();
-                        commit2.CommitId = commit.Id.ToString();
-                        commit2.Author = commit.Author.Name;
-                        commit2._CommitDate = commit.Author.When;
+                        var projCommit = new AGProjectCommit();
+                        projCommit.CommitId = commit.Id.ToString();
+                        projCommit.Author = commit.Author.Name;
+                        projCommit._CommitDate = commit.Author.When;
                         string[] arr = commit.MessageShort?.Split('|') ?? new string[] { };
-                        if (arr.Length > 0) commit2.Message = arr[0];
-                        if (arr.Length > 1) commit2.Version = arr[1];
-                        Project._ProjectCommits.Add(commit2);
+                        if (arr.Length > 0) projCommit.Message = arr[0];
+                        if (arr.Length > 1) projCommit.Version = arr[1];
+                        Project._ProjectCommits.Add(projCommit);
                     }
                     Progress.CloseStatus();
                     return Project.CommitCount;
@@ -603,14 +603,14 @@ namespace DORLERO
                             b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
 
                         // Force fetch
-                        string fetchRefSpec1 = "+refs/heads/" + branchName; // Force
+                        string fetchRefSpec = "+refs/heads/" + branchName; // Force
                         var fetchOpts = new LibGit2Sharp.FetchOptions();
                         fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
                         {
                             Username = Project.GitUserName,
                             Password = Project.GitPassword
                         };
-                        repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
+                        repository.Network.Fetch(remoteName, new[] { fetchRefSpec }, fetchOpts);
 
                         // Check if any new commits
                         if (branch.TrackingDetails.AheadBy == 0)
@@ -681,14 +681,14 @@ namespace DORLERO
                                 b => b.Remote = GetGitRemoteName(Project.GitRemoteUrl));
 
                             // Force fetch
-                            string fetchRefSpec1 = "+refs/heads/" + branchName;
+                            string fetchRefSpec = "+refs/heads/" + branchName;
                             var fetchOpts = new LibGit2Sharp.FetchOptions();
                             fetchOpts.CredentialsProvider = (_url, _user, _cred) => new LibGit2Sharp.UsernamePasswordCredentials
                             {
                                 Username = Project.GitUserName,
                                 Password = Project.GitPassword
                             };
-                            repository.Network.Fetch(remoteName, new[] { fetchRefSpec1 }, fetchOpts);
+                            repository.Network.Fetch(remoteName, new[] { fetchRefSpec }, fetchOpts);
                             if (branch.TrackingDetails.BehindBy != null && branch.TrackingDetails.BehindBy != 0)
                             {
                                 result += branch.TrackingDetails.BehindBy + char.ConvertFromUtf32(0x2193); // Down arrow

@@ -330,15 +330,13 @@ namespace DORLERO
 		// Init generate count
 		int InitGenerateCount()
 		{
-			int result = 0;
-			return result;
+			return 0;
 		}
 
 		// Generate count
 		int GenerateCount(int wrkcnt)
 		{
-			int val = wrkcnt;
-			return val;
+			return wrkcnt;
 		}
 
 		// Make safe TblVar
@@ -388,17 +386,17 @@ namespace DORLERO
 				}
 				foreach (string ctlid in ctlids) {
 					tbls = Project.DB._Tables.FindAll(x => x.TblGen && x.TblVar.EndsWith(ctlid, ignoreCase)).ToList();
-					var tbls2 = Project.DB._Tables.FindAll(x => x.TblLoaded).ToList();
+					var loadedTbls = Project.DB._Tables.FindAll(x => x.TblLoaded).ToList();
 					foreach (var Tbl in tbls) {
 						i = 1;
 						sTblVar = Tbl.TblVar;
 						sCamel = common.ToPascalCase(sTblVar);
-						var dupTbl = tbls2.Find(x => x.TblName != Tbl.TblName && sCamel.Equals(common.ToPascalCase(x.TblVar) + common.ToPascalCase(ctlid), ignoreCase));
+						var dupTbl = loadedTbls.Find(x => x.TblName != Tbl.TblName && sCamel.Equals(common.ToPascalCase(x.TblVar) + common.ToPascalCase(ctlid), ignoreCase));
 						while (dupTbl != null) {
 							i += 1;
 							sTblVar = Tbl.TblVar + i.ToString();
 							sCamel = common.ToPascalCase(sTblVar);
-							dupTbl = tbls2.Find(x => x.TblName != Tbl.TblName && sCamel.Equals(common.ToPascalCase(x.TblVar) + common.ToPascalCase(ctlid), ignoreCase));
+							dupTbl = loadedTbls.Find(x => x.TblName != Tbl.TblName && sCamel.Equals(common.ToPascalCase(x.TblVar) + common.ToPascalCase(ctlid), ignoreCase));
 						}
 						if (sTblVar != Tbl.TblVar)
 							Tbl.TblVar = sTblVar;

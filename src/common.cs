@@ -365,13 +365,13 @@ namespace DORLERO
 		}
 		// Get words
 		private static string GetWords(string str) {
-			string s1 = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789<([{";
+			string wordStarts = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789<([{";
 			string c = "";
 			StringBuilder sb = new StringBuilder();
 			string lstMode = "";
 			for (int i = 1; i <= str.Length; i++) {
 				c = str.Substring(i - 1, Math.Min(1, str.Length - (i - 1)));
-				if (s1.IndexOf(c) >= 0) {
+				if (wordStarts.IndexOf(c) >= 0) {
 					if (lstMode == "l") {
 						sb.Append(" ");
 					}

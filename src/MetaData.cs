@@ -607,7 +607,7 @@ namespace DORLERO
         {
             Error = "";
             var tbl = TblList.FirstOrDefault(t => t.Name == tableName);
-            return tbl != null ? (SqlTable)GetView(tableName, "") : null;
+            return tbl != null ? GetView(tableName, "") : null;
         }
         public SqlTable GetView(string name, string sql = "")
         {
@@ -771,8 +771,7 @@ namespace DORLERO
                     field.NativeDataType = (int)mySqlType;
                     if (mySqlType == MySqlDbType.Geometry) field.Size = 0;
                     field.AdoDataType = (int)MySqlTypeToAdoType(mySqlType);
-                    var value = def;
-                    field.Default = FixDefault(value, field.AdoDataType);
+                    field.Default = FixDefault(def, field.AdoDataType);
                     field.Unique = indexes.Any(index => {
                         return (bool)index["IsUnique"] &&
                                 indexColumns.Where(c => (string)c["Index"] == (string)index["Index"]).Count() == 1 &&
@@ -876,8 +875,7 @@ ORDER BY pg_type.typname, pg_enum.enumsortorder;");
                 foreach (var column in dtSchemaTable) {
                     var field = new SqlField();
                     field.Name = (string)column["ColumnName"];
-                    var type = (int)column["ProviderType"];
-                    field.NativeDataType = (int)type;
+                    field.NativeDataType = (int)column["ProviderType"];
                     var dr = types.FirstOrDefault(t => (int)t["ProviderDbType"] == field.NativeDataType);
                     field.DataTypeName = (string)dr["TypeName"];
                     if (field.NativeDataType == 17 && (bool)column["IsLong"] && hasGeographyColumns) {
@@ -904,10 +902,10 @@ WHERE f_table_schema = " + QuotedStr(schema, "'") + " AND f_table_name = " + Quo
                         field.UserDefinedTypeName = (string)enums2.First()["typname"];
                         field.IsEnum = true;
                     }
-                    var index = cols.FirstOrDefault(c => (string)c["name"] == field.Name);
-                    if (SameText((string)index?["typename"], "citext"))
+                    var col = cols.FirstOrDefault(c => (string)c["name"] == field.Name);
+                    if (SameText((string)col?["typename"], "citext"))
                         field.DataTypeName = "citext";
-                    var defValue = FixDefault(index?["defaultvalue"] ?? column["DefaultValue"], field.AdoDataType);
+                    var defValue = FixDefault(col?["defaultvalue"] ?? column["DefaultValue"], field.AdoDataType);
                     field.Default = defValue;
                     field.IsPrimaryKey = (bool)column["IsKey"] || indexes.Any(i => (bool)i["isprimary"] &&
                             indexColumns.Any(c => (string)c["Index"] == (string)i["indexname"] && (string)c["Name"] == field.Name));
@@ -917,12 +915,12 @@ WHERE f_table_schema = " + QuotedStr(schema, "'") + " AND f_table_name = " + Quo
                             indexColumns.Any(c => (string)c["Index"] == (string)i["indexname"] && (string)c["Name"] == field.Name));
                     field.AutoIncrement = (bool)column["IsAutoIncrement"] || (field.Unique && field.IsPrimaryKey &&
                         (defValue.ToLower().StartsWith("nextval(") || defValue.ToLower().StartsWith("uuid_generate_") || defValue.ToLower().StartsWith("gen_random_uuid()")));
-                    if (field.AutoIncrement && (seqName = index?["sername"] as string) != null)
+                    if (field.AutoIncrement && (seqName = col?["sername"] as string) != null)
                         field.UserDefinedTypeName = seqName;
                     field.ReadOnly = (bool)column["IsReadOnly"] || field.AutoIncrement;
                     if (!field.ReadOnly)
                         field.AdoAttributes += FldUpdatable;
-                    field.Required = Convert.ToString(index?["nullable"] ?? null).ToLowerInvariant() == "false";
+                    field.Required = Convert.ToString(col?["nullable"] ?? null).ToLowerInvariant() == "false";
                     if (!field.Required)
                         field.AdoAttributes += FldIsNullable;
                     fields.Add(field);
@@ -1133,7 +1131,7 @@ WHERE f_table_schema = " + QuotedStr(schema, "'") + " AND f_table_name = " + Quo
                     var drColumn = tableDetails.FirstOrDefault(c => (string)c["COLUMN_NAME"] == field.Name);
                     var defValue = FixDefault(drColumn?["COLUMN_DEFAULT"], field.AdoDataType);
                     field.Default = defValue;
-                    if (field.IsPrimaryKey && field.AdoDataType == 72 && defValue.ToLower().Contains("newid()")) { // Product table in SQL Server
+                    if (field.IsPrimaryKey && field.AdoDataType == (int)OleDbType.Guid && defValue.ToLower().Contains("newid()")) { // Product table in SQL Server
                         field.AutoIncrement = true; // Fix for incorrect IsAutoIncrement of Product table
                         field.Default = "";
                     }

@@ -315,8 +315,7 @@ namespace DORLERO {
 
     LoadBootstrapSettings(true, "");
 
-    string sDBID = "DB";
-    Project.DB.DBID = sDBID;
+    Project.DB.DBID = "DB";
     Project.DB.DBName = projName;
     Project.DB.DBType = sDbType;
     Project.XMLEncoding = sEncoding;
@@ -1086,8 +1085,7 @@ namespace DORLERO {
 
     LoadBootstrapSettings(true, "");
 
-    string sDBID = "DB";
-    Project.DB.DBID = sDBID;
+    Project.DB.DBID = "DB";
     Project.DB.DBName = sDbName;
     Project.DB.DBType = sDbType;
     Project.XMLEncoding = sEncoding;
@@ -1133,7 +1131,7 @@ namespace DORLERO {
             {
               XmlDocument doc = new XmlDocument();
               doc.Load(f);
-              XmlElement projnode = doc.DocumentElement as XmlElement;
+              XmlElement projnode = doc.DocumentElement;
 
               string json = Path.Combine(Path.GetDirectoryName(f), "package.json");
               if (File.Exists(json))

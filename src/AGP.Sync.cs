@@ -454,7 +454,7 @@ namespace DORLERO
             }
             else
             {
-                if (SrcFld.NativeDataType == 247 || SrcFld.NativeDataType == 248) // Char / WChar
+                if (SrcFld.NativeDataType == (int)MySqlDbType.Enum || SrcFld.NativeDataType == (int)MySqlDbType.Set) // Enum / Set
                 {
                     string sTagValues = string.Empty;
                     if (!string.IsNullOrEmpty(SrcFld.FldSourceTable) && !string.IsNullOrEmpty(SrcFld.FldSourceField)) // Get from the source table
@@ -627,16 +627,16 @@ namespace DORLERO
             this.Project.LinkDBSchema = new AGPDatabase();
             this.Project.LinkDBSchema.DBLoadSchema = true;
             this.Project.LinkDBSchema.DBLinkTableList = LinkTables;
-            string smasters = "#";
-            string sdetails = "#";
+            string sTableName = "#";
+            string sProjTableName = "#";
             if (LinkTables.Count == 0)
             {
-                smasters = "@";
-                sdetails = "@";
+                sTableName = "@";
+                sProjTableName = "@";
             }
             int rc = this.Project.LinkDBSchema.LoadDb(LinkDb.DBName, LinkDb.DBType, LinkDb.DBPath, LinkDb.DBPhyPath,
                 LinkDb.DBUseServerMapPath, LinkDb.DBConnstr, LinkDb.DBSchema, LinkDb.DBHost, LinkDb.DBPort, LinkDb.DBUID,
-                LinkDb.DBPwd, LinkDb.DBSID, LinkDb.DBConnectionMethod, LinkDb.DBURL, LinkDb.DBEncoding, smasters, sdetails);
+                LinkDb.DBPwd, LinkDb.DBSID, LinkDb.DBConnectionMethod, LinkDb.DBURL, LinkDb.DBEncoding, sTableName, sProjTableName);
             if (rc != 0)
             {
                 // Handle error
@@ -660,9 +660,9 @@ namespace DORLERO
                 }
 
                 // Process the link tables
-                foreach (AGPLinkTable SchemaTbl1 in LinkTables)
+                foreach (AGPLinkTable LinkTbl in LinkTables)
                 {
-                    string TableName = SchemaTbl1.ProjectTableName;
+                    string TableName = LinkTbl.ProjectTableName;
                     if (!this.Project.DB.TableExist(TableName))
                         continue;
                     AGPTable Tbl = this.Project.DB.TableItem(TableName);

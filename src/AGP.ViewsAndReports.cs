@@ -35,11 +35,11 @@ namespace DORLERO
 				{
 					continue;
 				}
-				string text = common.CombinePath(extension.Folder, extension.XmlFile);
+				string xmlFile = common.CombinePath(extension.Folder, extension.XmlFile);
 				try
 				{
 					XmlDocument xmlDocument = new XmlDocument();
-					xmlDocument.Load(text);
+					xmlDocument.Load(xmlFile);
 					XmlElement documentElement = xmlDocument.DocumentElement;
 					if (common.SelectSingleNode(documentElement, "//Project/Database/Table/Chart") == null)
 					{
@@ -84,11 +84,11 @@ namespace DORLERO
 				{
 					continue;
 				}
-				string text = common.CombinePath(extension.Folder, extension.XmlFile);
+				string xmlFile = common.CombinePath(extension.Folder, extension.XmlFile);
 				try
 				{
 					XmlDocument xmlDocument = new XmlDocument();
-					xmlDocument.Load(text);
+					xmlDocument.Load(xmlFile);
 					XmlElement documentElement = xmlDocument.DocumentElement;
 					if (common.SelectSingleNode(documentElement, "//Project/Database/Table/Chart") == null || !extension.PROJ.DB.TableExist(sTableName))
 					{
@@ -146,11 +146,11 @@ namespace DORLERO
 				{
 					continue;
 				}
-				string text = common.CombinePath(extension.Folder, extension.XmlFile);
+				string xmlFile = common.CombinePath(extension.Folder, extension.XmlFile);
 				try
 				{
 					XmlDocument xmlDocument = new XmlDocument();
-					xmlDocument.Load(text);
+					xmlDocument.Load(xmlFile);
 					XmlElement documentElement = xmlDocument.DocumentElement;
 					if (common.SelectSingleNode(documentElement, "//Project/Database/Table/Field") == null)
 					{
@@ -178,9 +178,9 @@ namespace DORLERO
 			}
 			this.Progress.ShowStatus2("Loading " + sTableName + ". Please wait...");
 			Application.DoEvents();
-			int type = this.Project.DB.LoadCustomView(this.Project.DB.DBName, this.Project.DB.DBType, this.Project.DB.DBPath, this.Project.DB.DBPhyPath, this.Project.DB.DBUseServerMapPath, this.Project.DB.DBConnstr, this.Project.DB.DBSchema, this.Project.DB.DBHost, this.Project.DB.DBPort, this.Project.DB.DBUID, this.Project.DB.DBPwd, this.Project.DB.DBSID, this.Project.DB.DBConnectionMethod, this.Project.DB.DBURL, this.Project.DB.DBEncoding, sTableName, sSQL);
+			int rc = this.Project.DB.LoadCustomView(this.Project.DB.DBName, this.Project.DB.DBType, this.Project.DB.DBPath, this.Project.DB.DBPhyPath, this.Project.DB.DBUseServerMapPath, this.Project.DB.DBConnstr, this.Project.DB.DBSchema, this.Project.DB.DBHost, this.Project.DB.DBPort, this.Project.DB.DBUID, this.Project.DB.DBPwd, this.Project.DB.DBSID, this.Project.DB.DBConnectionMethod, this.Project.DB.DBURL, this.Project.DB.DBEncoding, sTableName, sSQL);
 			this.Progress.CloseStatus();
-			if (type != 0)
+			if (rc != 0)
 			{
 				if (string.IsNullOrEmpty(this.Project.ProjErr))
 				{
@@ -198,11 +198,11 @@ namespace DORLERO
 			}
 			if (bCopyFields)
 			{
-				foreach (AGPField field2 in table._Fields)
+				foreach (AGPField field in table._Fields)
 				{
-					if (!string.IsNullOrEmpty(field2.FldSourceTable) && !string.IsNullOrEmpty(field2.FldSourceField))
+					if (!string.IsNullOrEmpty(field.FldSourceTable) && !string.IsNullOrEmpty(field.FldSourceField))
 					{
-						this._CopyFieldSettings(field2.FldSourceTable, field2.FldSourceField, table.TblName, field2.FldName, true, false);
+						this._CopyFieldSettings(field.FldSourceTable, field.FldSourceField, table.TblName, field.FldName, true, false);
 					}
 				}
 			}
@@ -276,8 +276,8 @@ namespace DORLERO
 			}
 			this.Project.CustomViewSchema = new AGPDatabase();
 			this.Project.CustomViewSchema.DBLoadSchema = true;
-			int num = this.Project.CustomViewSchema.LoadDb(this.Project.DB.DBName, this.Project.DB.DBType, this.Project.DB.DBPath, this.Project.DB.DBPhyPath, this.Project.DB.DBUseServerMapPath, this.Project.DB.DBConnstr, this.Project.DB.DBSchema, this.Project.DB.DBHost, this.Project.DB.DBPort, this.Project.DB.DBUID, this.Project.DB.DBPwd, this.Project.DB.DBSID, this.Project.DB.DBConnectionMethod, this.Project.DB.DBURL, this.Project.DB.DBEncoding, TargetName, string.Empty);
-			if (num != 0 || this.Project.CustomViewSchema.TableCount != 1)
+			int rc = this.Project.CustomViewSchema.LoadDb(this.Project.DB.DBName, this.Project.DB.DBType, this.Project.DB.DBPath, this.Project.DB.DBPhyPath, this.Project.DB.DBUseServerMapPath, this.Project.DB.DBConnstr, this.Project.DB.DBSchema, this.Project.DB.DBHost, this.Project.DB.DBPort, this.Project.DB.DBUID, this.Project.DB.DBPwd, this.Project.DB.DBSID, this.Project.DB.DBConnectionMethod, this.Project.DB.DBURL, this.Project.DB.DBEncoding, TargetName, string.Empty);
+			if (rc != 0 || this.Project.CustomViewSchema.TableCount != 1)
 			{
 				this.Project.CustomViewSchema = null;
 				this.Project.ProjErr = "Load view failed.";
@@ -299,14 +299,14 @@ namespace DORLERO
 					return false;
 				}
 			}
-			foreach (AGPField field2 in view._Fields)
+			foreach (AGPField field in view._Fields)
 			{
-				if (!customView.FieldExist(field2.FldName))
+				if (!customView.FieldExist(field.FldName))
 				{
 					continue;
 				}
-				AGPField targetField = customView.FieldItem(field2.FldName);
-				Dictionary<string, string> dictionary = this.CopyFieldSchema(field2, ref targetField, false);
+				AGPField targetField = customView.FieldItem(field.FldName);
+				Dictionary<string, string> dictionary = this.CopyFieldSchema(field, ref targetField, false);
 				targetField.FldAlias = false;
 				targetField.FldSourceName = string.Empty;
 				targetField.FldSourceTable = string.Empty;
@@ -349,8 +349,7 @@ namespace DORLERO
 				this._CopyEvents(srcTable, destTable);
 			}
 			PropertyInfo[] properties = srcTable.GetType().GetProperties();
-			PropertyInfo[] array = properties;
-			foreach (PropertyInfo propertyInfo in array)
+			foreach (PropertyInfo propertyInfo in properties)
 			{
 				if (AGPVars.TableSyncExceptionList.Contains(propertyInfo.Name) || propertyInfo.Name.EndsWith("_Serialized"))
 				{
@@ -397,13 +396,13 @@ namespace DORLERO
 			{
 				if (item.MasterTable == SourceTable.TblName && !this.Project.MasterDetailExist(TargetTable.TblName, item.DetailTable) && this.Project.AddMasterDetail(TargetTable.TblName, item.DetailTable))
 				{
-					AGPMasterDetail md2 = this.Project.MasterDetailItem(TargetTable.TblName, item.DetailTable);
-					this._CopyMasterDetail(item, md2);
+					AGPMasterDetail mdn = this.Project.MasterDetailItem(TargetTable.TblName, item.DetailTable);
+					this._CopyMasterDetail(item, mdn);
 				}
 				if (item.DetailTable == SourceTable.TblName && !this.Project.MasterDetailExist(item.MasterTable, TargetTable.TblName) && this.Project.AddMasterDetail(item.MasterTable, TargetTable.TblName))
 				{
-					AGPMasterDetail md3 = this.Project.MasterDetailItem(item.MasterTable, TargetTable.TblName);
-					this._CopyMasterDetail(item, md3);
+					AGPMasterDetail mdn = this.Project.MasterDetailItem(item.MasterTable, TargetTable.TblName);
+					this._CopyMasterDetail(item, mdn);
 				}
 			}
 			return true;
@@ -470,16 +469,15 @@ namespace DORLERO
 			}
 			AGPField destField = destTable.FieldItem(TargetField);
 			PropertyInfo[] properties = srcField.GetType().GetProperties();
-			PropertyInfo[] array = properties;
-			foreach (PropertyInfo propertyInfo in array)
+			foreach (PropertyInfo propertyInfo in properties)
 			{
-				bool flag;
-				flag = (!propertyInfo.Name.EndsWith("_Serialized") ? true : false);
-				if (flag & bCheckException)
+				bool copyProperty;
+				copyProperty = (!propertyInfo.Name.EndsWith("_Serialized") ? true : false);
+				if (copyProperty & bCheckException)
 				{
-					flag = !AGPVars.FieldSyncExceptionList.Contains(propertyInfo.Name);
+					copyProperty = !AGPVars.FieldSyncExceptionList.Contains(propertyInfo.Name);
 				}
-				if (flag)
+				if (copyProperty)
 				{
 					PropertyInfo property = destField.GetType().GetProperty(propertyInfo.Name);
 					if (property != null && property.CanWrite)
@@ -562,25 +560,25 @@ namespace DORLERO
 			{
 				return;
 			}
-			string[] array = fldSourceName.Split('.');
-			if (array.Length != 2)
+			string[] parts = fldSourceName.Split('.');
+			if (parts.Length != 2)
 			{
 				return;
 			}
-			string text = array[0].Trim();
-			if (text.StartsWith(this.Project.DB.DBQuoteS) && text.EndsWith(this.Project.DB.DBQuoteE))
+			string tableName = parts[0].Trim();
+			if (tableName.StartsWith(this.Project.DB.DBQuoteS) && tableName.EndsWith(this.Project.DB.DBQuoteE))
 			{
-				text = text.Substring(1, text.Length - 2);
+				tableName = tableName.Substring(1, tableName.Length - 2);
 			}
-			string text2 = array[1].Trim();
-			if (text2.StartsWith(this.Project.DB.DBQuoteS) && text2.EndsWith(this.Project.DB.DBQuoteE))
+			string fieldName = parts[1].Trim();
+			if (fieldName.StartsWith(this.Project.DB.DBQuoteS) && fieldName.EndsWith(this.Project.DB.DBQuoteE))
 			{
-				text2 = text2.Substring(1, text2.Length - 2);
+				fieldName = fieldName.Substring(1, fieldName.Length - 2);
 			}
-			if (this.Project.DB.TableExist(text) && this.Project.DB.TableItem(text).FieldExist(text2))
+			if (this.Project.DB.TableExist(tableName) && this.Project.DB.TableItem(tableName).FieldExist(fieldName))
 			{
-				field.FldSourceTable = text;
-				field.FldSourceField = text2;
+				field.FldSourceTable = tableName;
+				field.FldSourceField = fieldName;
 			}
 		}
 
@@ -711,8 +709,7 @@ namespace DORLERO
 			}
 			AGPChart newChart = table.ChartItem(sNewChartName);
 			PropertyInfo[] properties = oldChart.GetType().GetProperties();
-			PropertyInfo[] array = properties;
-			foreach (PropertyInfo propertyInfo in array)
+			foreach (PropertyInfo propertyInfo in properties)
 			{
 				if (AGPVars.ChartSyncExceptionList.Contains(propertyInfo.Name) || propertyInfo.Name.EndsWith("_Serialized") || propertyInfo.Name.ToLowerInvariant() == "chartcaption")
 				{
@@ -780,14 +777,14 @@ namespace DORLERO
 			try
 			{
 				AGPVars._STATUS.ShowStatus2("Loading database schema. Please wait...");
-				int num = this.ChkSchema("");
+				int count = this.ChkSchema("");
 				if (!string.IsNullOrEmpty(this.Project.ProjErr))
 				{
 					return 0;
 				}
-				num += this.ChkAllCustoms();
-				num += this.ChkAllLinkTables();
-				return num + this.ChkAllReports();
+				count += this.ChkAllCustoms();
+				count += this.ChkAllLinkTables();
+				return count + this.ChkAllReports();
 			}
 			catch (Exception ex)
 			{

@@ -276,14 +276,14 @@ namespace DORLERO
 
         private bool MatchSecDefault(string s1, string s2)
         {
-            string[] ar1 = System.Convert.ToString(s1).Split(';');
-            string[] ar2 = System.Convert.ToString(s2).Split(';');
+            string[] ar1 = s1.Split(';');
+            string[] ar2 = s2.Split(';');
             if (ar1.Length != ar2.Length)
                 return false;
             for (int i = 0; i < ar1.Length; i++)
             {
-                string[] level1 = System.Convert.ToString(ar1[i]).Split(',');
-                string[] level2 = System.Convert.ToString(ar2[i]).Split(',');
+                string[] level1 = ar1[i].Split(',');
+                string[] level2 = ar2[i].Split(',');
                 if (level1.Length > 2 && level2.Length > 2)
                 {
                     if (level1[0] != level2[0] || level1[1] != level2[1])
@@ -297,7 +297,7 @@ namespace DORLERO
         {
             if (!string.IsNullOrEmpty(v))
             {
-                string[] ar = System.Convert.ToString(v).Split('.');
+                string[] ar = v.Split('.');
                 if (ar.Length >= 2)
                     return ar[0] + "." + ar[1];
             }
@@ -729,14 +729,14 @@ namespace DORLERO
         {
             try
             {
-                RegistryKey rkey1 = Registry.LocalMachine;
-                RegistryKey rkey2 = Registry.CurrentUser;
-                RegistryKey key = rkey1.OpenSubKey(sSectionKey);
+                RegistryKey machineRoot = Registry.LocalMachine;
+                RegistryKey userRoot = Registry.CurrentUser;
+                RegistryKey key = machineRoot.OpenSubKey(sSectionKey);
                 if (key == null) // Try to find under WOW6432Node
-                    key = rkey1.OpenSubKey(sSectionKey.Replace("Software\\", "Software\\WOW6432Node\\"));
+                    key = machineRoot.OpenSubKey(sSectionKey.Replace("Software\\", "Software\\WOW6432Node\\"));
                 if (key == null)
                     return;
-                RegistryKey childKey = rkey2.CreateSubKey(sSectionKey);
+                RegistryKey childKey = userRoot.CreateSubKey(sSectionKey);
 
                 //Read and Convert all Keys
                 string[] valueNames = key.GetValueNames();
@@ -823,7 +823,7 @@ namespace DORLERO
             string compareOprs = "<" + nl + "<=" + nl + ">" + nl + ">=" + nl + "BETWEEN";
             string likeOprs = "LIKE" + nl + "NOT LIKE" + nl + "STARTS WITH";
             int fieldType = GetFieldType(ftype);
-            if (fieldType == 3)
+            if (fieldType == EwBuildVars.FieldType.ftString)
                 oprs = oprs + nl + compareOprs + nl + likeOprs;
             else if (fieldType != 4)
                 oprs = oprs + nl + compareOprs;

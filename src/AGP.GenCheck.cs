@@ -329,8 +329,8 @@ using LibGit2Sharp;
 
                     // Handle includes
                     string sCont = common.LoadFile(fn);
-                    List<string> li2 = IncludeFiles(sCont); // Get include files under each file
-                    foreach (string sIncludeFile in li2) {
+                    List<string> includeFiles = IncludeFiles(sCont); // Get include files under each file
+                    foreach (string sIncludeFile in includeFiles) {
                         AddFileCache(sIncludeFile);
                     }
                 }
@@ -622,9 +622,9 @@ using LibGit2Sharp;
                     if (!ext.IsViewTemplate && !ext.IsEditTemplate) {
                         string sExtXmlFile = common.CombinePath(ext.Folder, ext.XmlFile);
                         try {
-                            var doc2 = new XmlDocument();
-                            doc2.Load(sExtXmlFile);
-                            string extType = common.GetNodeAtt(doc2.DocumentElement, "type");
+                            var doc = new XmlDocument();
+                            doc.Load(sExtXmlFile);
+                            string extType = common.GetNodeAtt(doc.DocumentElement, "type");
                             if (extype.ContainsKey(extType)) {
                                 ext.Enabled = false;
                                 valid = false;
@@ -666,7 +666,7 @@ using LibGit2Sharp;
                             }
                             if (!MergeExtension(sFile, sExtensionName)) {
                                 ext.Enabled = false;
-                                var resultGitAPI = DialogResult.Yes;
+                                var removeExt = DialogResult.Yes;
                                 if (AGPVars.p_projerrcode == 3) { // Represent incompatible version
                                     int ret = Progress.ShowStatus3("Incompatible version of extension", 
                                         "Incompatible version of extension. The version of template is " +
@@ -677,9 +677,9 @@ using LibGit2Sharp;
                                         DeleteFolder(sFileName);
                                     }
                                     if (ret != 0)
-                                        resultGitAPI = DialogResult.No;
+                                        removeExt = DialogResult.No;
                                 }
-                                if (resultGitAPI == DialogResult.Yes)	{
+                                if (removeExt == DialogResult.Yes)	{
                                     Project.GenCache.DeleteCache("extension", sExtensionName);
                                     toDelete.Add(sExtensionName);
                                 }
@@ -731,21 +731,18 @@ using LibGit2Sharp;
                 AGPVars.LanguageFolder = common.LoadRegDefault("LanguageFolder");
                 foreach (string langid in langids) {
                     string[] sLangFileNames = GetLanguageFilesById(AGPVars.LanguageFolder, langid);
-                    foreach (string sLangFileName_ in sLangFileNames) {
-                        if (!Project.Language.Load(sLangFileName_)) {
-
-                            // Show status
-                            DialogResult resultGitAPI = DialogResult.No;
+                    foreach (string sLangFile in sLangFileNames) {
+                        if (!Project.Language.Load(sLangFile)) {
 
                             // Check default language file
                             string sDefaultLanguageFile = common.LoadRegValue("HKCU", common.reg_Section_Settings_Project, "DefaultLanguageFile");
                             int ret = 0;
                             if (Project.MultiLanguage)
-                                ret = Progress.ShowStatus3("Load language file failed", "Load language file '" + Path.GetFileName(sLangFileName_) + "' failed. Do you want to use the default language file to continue generation? The multi-language setting will be reset.", "Yes,No");
+                                ret = Progress.ShowStatus3("Load language file failed", "Load language file '" + Path.GetFileName(sLangFile) + "' failed. Do you want to use the default language file to continue generation? The multi-language setting will be reset.", "Yes,No");
                             else
-                                ret = Progress.ShowStatus3("Load language file failed", "Load language file '" + sLangFileName_ + "' failed. Do you want to use the default language file to continue generation?", "Yes,No");
+                                ret = Progress.ShowStatus3("Load language file failed", "Load language file '" + sLangFile + "' failed. Do you want to use the default language file to continue generation?", "Yes,No");
                             if (ret != 0) {
-                                Project.ProjErr = AGPVars.ProductDispName + ": Error in loading the language file '" + Path.GetFileName(sLangFileName_) + "'. Generation aborted.";
+                                Project.ProjErr = AGPVars.ProductDispName + ": Error in loading the language file '" + Path.GetFileName(sLangFile) + "'. Generation aborted.";
                                 Progress.CloseStatus();
                                 return 0;
                             }
@@ -754,10 +751,10 @@ using LibGit2Sharp;
                             Project.DefaultLanguageFile = sDefaultLanguageFile;
                             sLangFileName = sDefaultLanguageFile;
                         } else {
-                            string langfilever = Project.Language.GetFileVersion(Path.GetFileName(sLangFileName_));
+                            string langfilever = Project.Language.GetFileVersion(Path.GetFileName(sLangFile));
                             int ver_cur = CheckVersion(AGPVars.ProductFullVersion, langfilever, false);
                             if (ver_cur > 1) {
-                                Project.ProjErr = "Language file " + Path.GetFileName(sLangFileName_) + " version (" + langfilever + ") not matched with the software version (" + AGPVars.ProductFullVersion + "). Generation aborted.";
+                                Project.ProjErr = "Language file " + Path.GetFileName(sLangFile) + " version (" + langfilever + ") not matched with the software version (" + AGPVars.ProductFullVersion + "). Generation aborted.";
                                 Progress.CloseStatus();
                                 return 0; // Abort generation
                             }

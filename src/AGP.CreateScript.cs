@@ -334,9 +334,9 @@ namespace DORLERO
 		private string ScriptFunctionName(AGPControl Ctrl)
 		{
 			string sResult = "";
-			string sEitherExport = "ewEx"; // js
+			string sPrefix = "ewEx"; // js
 
-			sResult = sEitherExport + Ctrl.CtrlID + Ctrl.CtrlTagExt;
+			sResult = sPrefix + Ctrl.CtrlID + Ctrl.CtrlTagExt;
 			return sResult.Replace(".","_");
 		}
 		private void CreateScript(string sSrc)
@@ -673,9 +673,9 @@ namespace DORLERO
 			if (AGPVars.pdlg_total_file_count > 0)
 			{
 				AGPVars.pdlg_file_count += files.Length;
-				int progress = Convert.ToInt32((AGPVars.pdlg_file_count * 100) / AGPVars.pdlg_total_file_count);
-				string s2 = infolder.StartsWith(AGPVars.pdlg_root_folder) && infolder.Length > AGPVars.pdlg_root_folder.Length ? infolder.Substring(AGPVars.pdlg_root_folder.Length + 1) : Path.GetFileName(infolder);
-				AGPVars._STATUS.ShowStatus2("Copying " + s2 + "...");
+				int progress = (AGPVars.pdlg_file_count * 100) / AGPVars.pdlg_total_file_count;
+				string sFolder = infolder.StartsWith(AGPVars.pdlg_root_folder) && infolder.Length > AGPVars.pdlg_root_folder.Length ? infolder.Substring(AGPVars.pdlg_root_folder.Length + 1) : Path.GetFileName(infolder);
+				AGPVars._STATUS.ShowStatus2("Copying " + sFolder + "...");
 				AGPVars._STATUS.SetProgress(progress, iFpw);
 			}
 
@@ -722,9 +722,9 @@ namespace DORLERO
 				AGPControl Ctrl = Project.ControlItem(i);
 				if (Ctrl.CtrlID == "reportmenu" && string.IsNullOrEmpty(Project.AppRelatedProject))
 				{
-					string s9 = GetFileNameByCtrl(Ctrl);
+					string sFileName = GetFileNameByCtrl(Ctrl);
 					string outtfolder = GetFolder(Ctrl.CtrlOFolderID, Ctrl.CtrlOFolder);
-					string d = OutDSN(outtfolder, s9, testrun);
+					string d = OutDSN(outtfolder, sFileName, testrun);
 					if (File.Exists(d)) File.Delete(d);
 				}
 

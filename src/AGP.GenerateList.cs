@@ -120,7 +120,7 @@ namespace DORLERO
                             if (!String.IsNullOrEmpty(Ctrl.CtrlTagExt))
                                 cid2 = "_" + Ctrl.CtrlTagExt;
                             string fn = GetFileNameByCtrl(Ctrl, Tbl.TblVar, String.Empty);
-                            string fn0 = GetTmpFileName(Ctrl);
+                            string tmpfn = GetTmpFileName(Ctrl);
                             if (!String.IsNullOrEmpty(Project.ProjErr) || Progress.StatusIsCancelled())
                                 return count;
                             Progress.SendMessage("Preparing generation for file " + fn + " (" + Ctrl.CtrlID + ")...\r\n", false);
@@ -129,11 +129,11 @@ namespace DORLERO
                             string outdsn = OutDSN(outfolder, fn, testrun);
 
                             WriteGenLog(outdsn);
-                            string cat = common.GetFileNameWithoutExtension(fn0);
-                            string fn1 = common.GetFileName(outdsn);
+                            string cat = common.GetFileNameWithoutExtension(tmpfn);
+                            string outname = common.GetFileName(outdsn);
                             objNodeJsScript.Add("generateFile(" +
                                                     "'" + AGPVars.JsEncode(outdsn) + "', " +
-                                                    "'" + AGPVars.JsEncode(fn1) + "', " +
+                                                    "'" + AGPVars.JsEncode(outname) + "', " +
                                                     cat + ", " +
                                                     "'" + AGPVars.JsEncode(Ctrl.CtrlID) + "', " +
                                                     "'" + AGPVars.JsEncode(Tbl.TblName) + "', " +
@@ -199,16 +199,16 @@ namespace DORLERO
                                 string fn = GetFileNameByCtrl(Ctrl, TblVar, Cht.ChartVar);
 
                                 Progress.SendMessage("Preparing generation for file " + fn + "...\r\n", false);
-                                string fn0 = GetTmpFileName(Ctrl);
+                                string tmpfn = GetTmpFileName(Ctrl);
                                 string outfolder = GetFolder(Ctrl.CtrlOFolderID, Ctrl.CtrlOFolder);
                                 string outdsn = OutDSN(outfolder, fn, testrun);
 
                                 WriteGenLog(outdsn);
-                                string cat = common.GetFileNameWithoutExtension(fn0);
-                                string fn1 = common.GetFileName(outdsn);
+                                string cat = common.GetFileNameWithoutExtension(tmpfn);
+                                string outname = common.GetFileName(outdsn);
                                 objNodeJsScript.Add("generateFile(" +
                                                         "'" + AGPVars.JsEncode(outdsn) + "', " +
-                                                        "'" + AGPVars.JsEncode(fn1) + "', " +
+                                                        "'" + AGPVars.JsEncode(outname) + "', " +
                                                         cat + ", " +
                                                         "'" + AGPVars.JsEncode(Ctrl.CtrlID) + "', " +
                                                         "'" + AGPVars.JsEncode(TblName) + "', " +
@@ -271,16 +271,16 @@ namespace DORLERO
                                     cid2 = "_" + Ctrl.CtrlTagExt;
                                 string fn = GetFileNameByCtrl(Ctrl, TblVar, Fld.FldParm);
                                 Progress.SendMessage("Preparing generation for file " + fn + "...\r\n", false);
-                                string fn0 = GetTmpFileName(Ctrl);
+                                string tmpfn = GetTmpFileName(Ctrl);
                                 string outfolder = GetFolder(Ctrl.CtrlOFolderID, Ctrl.CtrlOFolder);
                                 string outdsn = OutDSN(outfolder, fn, testrun);
 
                                 WriteGenLog(outdsn);
-                                string cat = common.GetFileNameWithoutExtension(fn0);
-                                string fn1 = common.GetFileName(outdsn);
+                                string cat = common.GetFileNameWithoutExtension(tmpfn);
+                                string outname = common.GetFileName(outdsn);
                                 objNodeJsScript.Add("generateFile(" +
                                                         "'" + AGPVars.JsEncode(outdsn) + "', " +
-                                                        "'" + AGPVars.JsEncode(fn1) + "', " +
+                                                        "'" + AGPVars.JsEncode(outname) + "', " +
                                                         cat + ", " +
                                                         "'" + AGPVars.JsEncode(Ctrl.CtrlID) + "', " +
                                                         "'" + AGPVars.JsEncode(TblName) + "', " +
@@ -330,8 +330,8 @@ namespace DORLERO
                         // Look up field
                         if (!String.IsNullOrEmpty(fld.FldTagLnkTbl))
                         {
-                            AGPTable tbl1 = Project.DB.TableItem(fld.FldTagLnkTbl);
-                            if (tbl1 == null || !tbl1.FieldExist(fld.FldTagLnkFld) || !tbl1.FieldExist(fld.FldTagLnkDisplay))
+                            AGPTable lnkTbl = Project.DB.TableItem(fld.FldTagLnkTbl);
+                            if (lnkTbl == null || !lnkTbl.FieldExist(fld.FldTagLnkFld) || !lnkTbl.FieldExist(fld.FldTagLnkDisplay))
                             {
                                 AddSyncItem("C", "Field", tbl.TblName, fld.FldName, "Clear lookup table " + fld.FldTagLnkTbl, "", "");
                                 fld.FldTagLnkTbl = string.Empty;
@@ -340,17 +340,17 @@ namespace DORLERO
                                 fld.FldSelectType = "Values";
                                 fld.FldHtmlTag = "TEXT";
                             }
-                            if (!String.IsNullOrEmpty(fld.FldTagLnkDisp2) && (tbl1 == null || !tbl1.FieldExist(fld.FldTagLnkDisp2)))
+                            if (!String.IsNullOrEmpty(fld.FldTagLnkDisp2) && (lnkTbl == null || !lnkTbl.FieldExist(fld.FldTagLnkDisp2)))
                             {
                                 AddSyncItem("C", "Field", tbl.TblName, fld.FldName, "Clear lookup table display field 2 " + fld.FldTagLnkDisp2, "", "");
                                 fld.FldTagLnkDisp2 = string.Empty;
                             }
-                            if (!String.IsNullOrEmpty(fld.FldTagLnkOrderBy) && (tbl1 == null || !tbl1.FieldExist(fld.FldTagLnkOrderBy)))
+                            if (!String.IsNullOrEmpty(fld.FldTagLnkOrderBy) && (lnkTbl == null || !lnkTbl.FieldExist(fld.FldTagLnkOrderBy)))
                             {
                                 AddSyncItem("C", "Field", tbl.TblName, fld.FldName, "Clear lookup table order by field " + fld.FldTagLnkOrderBy, "", "");
                                 fld.FldTagLnkOrderBy = string.Empty;
                             }
-                            if (!String.IsNullOrEmpty(fld.FldSelectFilterFld) && (tbl1 == null || !tbl1.FieldExist(fld.FldSelectFilterFld)))
+                            if (!String.IsNullOrEmpty(fld.FldSelectFilterFld) && (lnkTbl == null || !lnkTbl.FieldExist(fld.FldSelectFilterFld)))
                             {
                                 AddSyncItem("C", "Field", tbl.TblName, fld.FldName, "Clear lookup table filter field " + fld.FldSelectFilterFld, "", "");
                                 fld.FldSelectFilterFld = string.Empty;

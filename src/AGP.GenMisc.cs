@@ -90,13 +90,12 @@ namespace DORLERO {
 			if (!string.IsNullOrEmpty(sids)) {
 				string[] lang = sids.Split(new char[] { ',' });
 				for (int li = 0; li <= lang.Length - 1; li++) {
-					string sid2 = lang[li]; // Language ID
-					string lid = sid2;
-					sFld = Path.GetFileName(GetLanguageFile(AGPVars.LanguageFolder, sid2, "")); // Language file
-					string projvar = Project.ProjVar + "." + sid2 + ".xml"; // project var
-					if (CreateLangFile(sid2, "@lang_" + projvar, "Creating language file " + projvar + "...", "Create language file", AGPVars.LanguageFolder + "\\" + sFld, srootfolder, projvar, testrun, Project.MultiLanguage, false))
+					string sid = lang[li]; // Language ID
+					sFld = Path.GetFileName(GetLanguageFile(AGPVars.LanguageFolder, sid, "")); // Language file
+					string projvar = Project.ProjVar + "." + sid + ".xml"; // project var
+					if (CreateLangFile(sid, "@lang_" + projvar, "Creating language file " + projvar + "...", "Create language file", AGPVars.LanguageFolder + "\\" + sFld, srootfolder, projvar, testrun, Project.MultiLanguage, false))
 						GenMisc++;
-					if (CreateLocaleFile(lid, testrun))
+					if (CreateLocaleFile(sid, testrun))
 						GenMisc++;
 				}
 			}
@@ -219,10 +218,10 @@ namespace DORLERO {
 				if (!string.IsNullOrEmpty(relatedproject)) {
 					// Load related project
 					if (File.Exists(relatedproject)) {
-						XmlDocument xmldoc2 = new XmlDocument();
+						XmlDocument relatedDoc = new XmlDocument();
 						try {
-							xmldoc2.Load(relatedproject);
-							XmlElement docRoot = xmldoc2.DocumentElement;
+							relatedDoc.Load(relatedproject);
+							XmlElement docRoot = relatedDoc.DocumentElement;
 							if (docRoot.Name?.ToLowerInvariant() == "project")
 								relatedid = common.GetNodeAtt(docRoot, "ProjID");
 						} catch (Exception) {
@@ -293,8 +292,7 @@ namespace DORLERO {
 			if (Project.ControlList.ItemExist(ItemId))
 				itemGen = Project.ControlList.Item(ItemId).ItemGen;
 			if (itemGen) {
-				string msg = ItemMsg;
-				Progress.SendMessage(msg + "\r\n", false);
+				Progress.SendMessage(ItemMsg + "\r\n", false);
 				XmlDocument xmldoc = null;
 				try {
 					xmldoc = new XmlDocument();
@@ -596,16 +594,16 @@ namespace DORLERO {
 						objStream.Add("\"fields\": {");
 						int k = 0;
 						foreach (XmlNode fnode in fnodes) {
-							string id2 = common.GetNodeAtt(fnode, "id");
+							string fldId = common.GetNodeAtt(fnode, "id");
 							XmlNodeList fpnodes = common.SelectNodes((XmlElement)fnode, "phrase");
 							string json = string.Empty;
-							foreach (XmlNode pnode2 in fpnodes) {
-								string id3 = common.GetNodeAtt(pnode2, "id");
-								string value = common.GetNodeAtt(pnode2, "value");
+							foreach (XmlNode fpnode in fpnodes) {
+								string phraseId = common.GetNodeAtt(fpnode, "id");
+								string value = common.GetNodeAtt(fpnode, "value");
 								string pValue = string.Empty;
-								if (!string.IsNullOrEmpty(id3) && !string.IsNullOrEmpty(value)) {
-									if (id3.Length > 3 && id3.ToLowerInvariant().StartsWith("fld")) {
-										pValue = id3.Substring(3);
+								if (!string.IsNullOrEmpty(phraseId) && !string.IsNullOrEmpty(value)) {
+									if (phraseId.Length > 3 && phraseId.ToLowerInvariant().StartsWith("fld")) {
+										pValue = phraseId.Substring(3);
 										pValue = pValue.Substring(0, 1).ToLowerInvariant() + pValue.Substring(1);
 									} else
 										pValue = string.Empty;
@@ -616,7 +614,7 @@ namespace DORLERO {
 								}
 							}
 							if (!string.IsNullOrEmpty(json))
-								objStream.Add((k++ > 0 ? ", " : string.Empty) + "\"" + AGPVars.JsEncode2(id2) + "\": {" +
+								objStream.Add((k++ > 0 ? ", " : string.Empty) + "\"" + AGPVars.JsEncode2(fldId) + "\": {" +
 									json + "}");
 						}
 						objStream.Add("}");

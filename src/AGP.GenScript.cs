@@ -677,7 +677,7 @@ namespace DORLERO
                                 }
                             }
                         }
-                        if (table.TblType == "REPORT" && fld.FldHtmlTag == "FILE" && (fld.FldType == 128 || fld.FldType == 204 || fld.FldType == 205)) // Binary field
+                        if (table.TblType == "REPORT" && fld.FldHtmlTag == "FILE" && (fld.FldType == 128 || fld.FldType == adVarBinary || fld.FldType == adLongVarBinary)) // Binary field
                         {
                             var tblRptSrc = Project.DB.TableItem(table.TblRptSrc);
                             if (tblRptSrc != null && !tblRptSrc.TblGen)
@@ -761,12 +761,12 @@ namespace DORLERO
                             string[] tgs = tg.Split(',');
                             foreach (var item in tgs)
                             {
-                                string[] tgs2 = item.Split('=');
+                                string[] pair = item.Split('=');
                                 try
                                 {
-                                    if (tgs2.Length >= 2 && tgs2[0] == "dashboard")
+                                    if (pair.Length >= 2 && pair[0] == "dashboard")
                                     {
-                                        int g = Convert.ToInt32(tgs2[1]);
+                                        int g = Convert.ToInt32(pair[1]);
                                         genDashboard = (g & 1) == 1;
                                         break;
                                     }
@@ -810,12 +810,12 @@ namespace DORLERO
                                             string[] tgs = tg.Split(',');
                                             foreach (var item in tgs)
                                             {
-                                                string[] tgs2 = item.Split('=');
+                                                string[] pair = item.Split('=');
                                                 try
                                                 {
-                                                    if (tgs2.Length >= 2 && tgs2[0] == ru)
+                                                    if (pair.Length >= 2 && pair[0] == ru)
                                                     {
-                                                        int g = Convert.ToInt32(tgs2[1]);
+                                                        int g = Convert.ToInt32(pair[1]);
                                                         g = g | 1;
                                                         sourceTable.TblGenList = tg.Replace(item, ru + "=" + Convert.ToString(g));
                                                         break;

@@ -77,18 +77,18 @@ namespace DORLERO
                         string dhTxt = Source.Substring(spos + tr_fence.Length, fpos - (spos + tr_fence.Length)); // Get text in between
 
                         // Cache file content
-                        var fc1 = GetFileCache(FileName, sessName);
-                        if (fc1 != null)                // File found, just update
+                        var fc = GetFileCache(FileName, sessName);
+                        if (fc != null)                // File found, just update
                         {
-                            fc1.Content = dhTxt;
+                            fc.Content = dhTxt;
                         }
                         else                      // Add new file caching
                         {
-                            var fc2 = new AGFileCache();
-                            fc2.FileName = FileName;
-                            fc2.SessionName = sessName;
-                            fc2.Content = dhTxt;
-                            FileCacheList.Add(fc2);
+                            var newFc = new AGFileCache();
+                            newFc.FileName = FileName;
+                            newFc.SessionName = sessName;
+                            newFc.Content = dhTxt;
+                            FileCacheList.Add(newFc);
                         }
                     }
                     // Repeat until no session anymore

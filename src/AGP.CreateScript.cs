@@ -19,9 +19,9 @@ namespace DORLERO
 				{
 					try
 					{
-						int a = Convert.ToInt32(s.Substring(id.Length, 1));
-						item.ItemGen = (a & 1) == 1;
-						item.ItemSkipHeaderFooter = (a & 2) == 2;
+						int flag = Convert.ToInt32(s.Substring(id.Length, 1));
+						item.ItemGen = (flag & 1) == 1;
+						item.ItemSkipHeaderFooter = (flag & 2) == 2;
 					}
 					catch
 					{

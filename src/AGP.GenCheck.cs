@@ -34,8 +34,7 @@ using LibGit2Sharp;
         {
             string sFileName = Ctrl.CtrlID;
             sFileName = sFileName.Replace(".", "_");
-            string sTmpFileName = Project.GenCache.CacheFolder + @"\" + sFileName + Ctrl.CtrlTagExt + "." + Project.GenCacheExt;
-            return sTmpFileName;
+            return Project.GenCache.CacheFolder + @"\" + sFileName + Ctrl.CtrlTagExt + "." + Project.GenCacheExt;
         }
 
         private bool MergeExtension(string sFn, string sExtensionName)

@@ -513,8 +513,7 @@ namespace DORLERO {
 					}
 
 					// Save file
-					string p = Path.GetDirectoryName(OutFile);
-					common.ForceFolder(p);
+					common.ForceFolder(Path.GetDirectoryName(OutFile));
 					if (UseJson) {
 						SaveLangToJson(OutFile, xmldoc);
 					} else {

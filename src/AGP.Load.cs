@@ -371,7 +371,7 @@ namespace DORLERO
         // Check MS Access db default
         private bool CheckAccessDB() {
             //MS Access check (Project)
-            if (AGPVars.DBMSType(Project.DB.DBType) == 1) // MS Access
+            if (AGPVars.DBMSType(Project.DB.DBType) == EwBuildVars.DBType.MSAccess) // MS Access
             {
                 int ret = Progress.ShowStatus3("MS Access not supported", "MS Access is not supported any more, it is recommended that you upsize your Access database to SQL Server. Do you want to open the project anyway?", "Yes,No");
                 if (ret == 0) { // Open project, set to SQL Server
@@ -387,7 +387,7 @@ namespace DORLERO
             //MS Access check (Link Databases)
             List<string> accList = new List<string>();
             foreach (AGPLinkDatabase ldb in Project.LinkDBs) {
-                if (AGPVars.DBMSType(ldb.DBType) == 1) // MS Access
+                if (AGPVars.DBMSType(ldb.DBType) == EwBuildVars.DBType.MSAccess) // MS Access
                 {
                     int ret = Progress.ShowStatus3("MS Access not supported", "MS Access is not supported any more, Do you want to remove the linked tables for link database '" + ldb.DBName + "'?", "Yes,No");
                     if (ret == 0) { // Remove linked tables
@@ -466,22 +466,18 @@ namespace DORLERO
 
         // Import report project file
         public bool ImportReportProj(string reportProjFile) {
-            bool ret;
             if (!ProjInit) {
                 Project.ProjErr = "Project is not loaded.";
-                ret = false;
-                return ret;
+                return false;
             } else if (!System.IO.File.Exists(reportProjFile)) {
                 Project.ProjErr = "File '" + reportProjFile + "' not exists.";
-                ret = false;
-                return ret;
+                return false;
             }
             // Reset project path
             string projectFileName = AGPVars.ProjectFileName;
             if (!File.Exists(projectFileName)) {
                 Project.ProjErr = "Please save current project file first before import.";
-                ret = false;
-                return ret;
+                return false;
             }
 
             // Get all settings into memory
@@ -510,13 +506,12 @@ namespace DORLERO
             Progress.CloseStatus();
             ecv = null;
             if (!success) LoadProject(projectFileName); // Restore project
-            ret = success;
-            return ret;
+            return success;
         }
 
         // Set data type compatibility
         private void SetDBDataTypeCompat() {
-            bool isMySQL = true;
+            bool isMsSql = true;
             bool dbCompat = false;
             Project.DB.DBDataTypeCompat = false;
             foreach (AGPLinkDatabase linkDb in Project.LinkDBs) {
@@ -525,17 +520,17 @@ namespace DORLERO
             foreach (AGPTable tbl in Project.DB._Tables) {
                 if (tbl.TblLoaded) {
                     if (tbl.TblType == "TABLE" || tbl.TblType == "VIEW" || tbl.TblType == "CUSTOMVIEW") {
-                        isMySQL = Project.DB.DBType.ToUpperInvariant().Contains("MICROSOFT SQL SERVER");
+                        isMsSql = Project.DB.DBType.ToUpperInvariant().Contains("MICROSOFT SQL SERVER");
                         dbCompat = Project.DB.DBDataTypeCompat;
-                        if (isMySQL && !dbCompat)
+                        if (isMsSql && !dbCompat)
                             Project.DB.DBDataTypeCompat = GetDataTypeCompat(tbl);
                     } else if (tbl.TblType == "LINKTABLE") {
                         string linkDbId = tbl.LinkDBID;
                         if (Project.LINKDBS.DBExist(linkDbId)) {
                             AGPLinkDatabase linkDb = Project.LINKDBS.Item(linkDbId);
-                            isMySQL = linkDb.DBType.ToUpperInvariant().Contains("MICROSOFT SQL SERVER");
+                            isMsSql = linkDb.DBType.ToUpperInvariant().Contains("MICROSOFT SQL SERVER");
                             dbCompat = linkDb.DBDataTypeCompat;
-                            if (isMySQL && !dbCompat)
+                            if (isMsSql && !dbCompat)
                                 linkDb.DBDataTypeCompat = GetDataTypeCompat(tbl);
                         }
                     }
@@ -591,22 +586,22 @@ namespace DORLERO
             } else if (e.ObjectBeingDeserialized is AGPExtProj) {
                 AGPVars.LoadExtensionException = true; // Project extension attributes are moved to Properties
                 AGPExtProj extProj = (AGPExtProj)e.ObjectBeingDeserialized;
-                extProj.ExtProperties.SetProperty(ref extProj.Properties, (string)e.Attr.Name, "", (string)e.Attr.Value);
+                extProj.ExtProperties.SetProperty(ref extProj.Properties, e.Attr.Name, "", e.Attr.Value);
             // AGPExtDb
             } else if (e.ObjectBeingDeserialized is AGPExtDb) {
                 AGPVars.LoadExtensionException = true; // Database extension attributes are moved to Properties
                 AGPExtDb extDb = (AGPExtDb)e.ObjectBeingDeserialized;
-                extDb.ExtProperties.SetProperty(ref extDb.Properties, (string)e.Attr.Name, "", (string)e.Attr.Value);
+                extDb.ExtProperties.SetProperty(ref extDb.Properties, e.Attr.Name, "", e.Attr.Value);
             // AGPExtTable
             } else if (e.ObjectBeingDeserialized is AGPExtTable) {
                 AGPVars.LoadExtensionException = true; // Table extension attributes are moved to Properties
                 AGPExtTable extTable = (AGPExtTable)e.ObjectBeingDeserialized;
-                extTable.ExtProperties.SetProperty(ref extTable.Properties, (string)e.Attr.Name, "", (string)e.Attr.Value);
+                extTable.ExtProperties.SetProperty(ref extTable.Properties, e.Attr.Name, "", e.Attr.Value);
             // AGPExtField
             } else if (e.ObjectBeingDeserialized is AGPExtField) {
                 AGPVars.LoadExtensionException = true; // Field extension attributes are moved to Properties
                 AGPExtField extField = (AGPExtField)e.ObjectBeingDeserialized;
-                extField.ExtProperties.SetProperty(ref extField.Properties, (string)e.Attr.Name, "", (string)e.Attr.Value);
+                extField.ExtProperties.SetProperty(ref extField.Properties, e.Attr.Name, "", e.Attr.Value);
             }
         }
 

@@ -279,9 +279,7 @@ namespace DORLERO
 						string sSection,	// Section name within the class - for example: PhpMaker Menus
 						string sKey)		// Name of the key to be saved - for example: Title
 		{
-			string sRet = "";
-			sRet = DORLERO.common.LoadRegValue (sClass, sSection, sKey);
-			return sRet;
+			return DORLERO.common.LoadRegValue (sClass, sSection, sKey);
 		}
 
 		// Add custom trace info
@@ -564,8 +562,7 @@ namespace DORLERO
                             break;
                         }
                     }
-                    object result = common.cData(sValue, sType, false);
-                    return result;
+                    return common.cData(sValue, sType, false);
                 }
                 catch
                 {

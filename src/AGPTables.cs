@@ -45,7 +45,7 @@ namespace DORLERO
 
         public AGPTable Item(string Index)
         {
-            return AGPVars.PROJ.DB.TableItem((object)Index);
+            return AGPVars.PROJ.DB.TableItem(Index);
         }
 
         public AGPTable Seq(int Index)
@@ -55,12 +55,12 @@ namespace DORLERO
 
         public void SetItem(string Index)
         {
-            AGPVars.PROJ.DB.SetTableItem((object)Index);
+            AGPVars.PROJ.DB.SetTableItem(Index);
         }
 
         public void SetItem(int Index)
         {
-            AGPVars.PROJ.DB.SetTableItem((object)Index);
+            AGPVars.PROJ.DB.SetTableItem(Index);
         }
 
         public void SetSeq(int Index)

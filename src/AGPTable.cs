@@ -72,16 +72,16 @@ namespace DORLERO
                     tblName = tblName.Substring(0, tblName.Length - 4);
                 tblName = tblName.Replace("-", "_");
                 tblName = tblName.Replace(" ", "_");
-                string fldName = AGPVars.strfieldName(tblName, "");
-                string fpn = common.ToPascalCase(fldName);
+                string tblVar = AGPVars.strfieldName(tblName, "");
+                string fpn = common.ToPascalCase(tblVar);
                 int suffix = 1;
                 while (AGPVars.PROJ.Keyword.IsKeyword(fpn, false))
                 {
                     suffix++;
-                    fldName = AGPVars.strfieldName(tblName + suffix.ToString(), "");
-                    fpn = common.ToPascalCase(fldName);
+                    tblVar = AGPVars.strfieldName(tblName + suffix.ToString(), "");
+                    fpn = common.ToPascalCase(tblVar);
                 }
-                TblVar = fldName;
+                TblVar = tblVar;
                 Fields.TblName = _TblName;
                 Charts.TblName = _TblName;
             }
@@ -2947,8 +2947,8 @@ namespace DORLERO
         [ComVisible(false)]
         public List<AGPDashboard> _DashboardItems = new List<AGPDashboard>();
 
-        private string m_CurrentName = String.Empty;
-        private int m_CurrentSeq = 0;
+        private string m_CurrentDashboardName = String.Empty;
+        private int m_CurrentDashboardSeq = 0;
 
         private bool _TblQuery = false;
 
@@ -2989,14 +2989,14 @@ namespace DORLERO
         /// </summary>
         [JsonIgnore()]
         [XmlIgnore()]
-        public string CurrentDashboardName { get { return m_CurrentName; } }
+        public string CurrentDashboardName { get { return m_CurrentDashboardName; } }
 
         /// <summary>
         /// Sequence of Current Dashboard Item
         /// </summary>
         [JsonIgnore()]
         [XmlIgnore()]
-        public int CurrentDashboardSequence { get { return m_CurrentSeq; } }
+        public int CurrentDashboardSequence { get { return m_CurrentDashboardSeq; } }
 
         /// <summary>
         /// Dashboard Count
@@ -3039,11 +3039,11 @@ namespace DORLERO
         {
             get 
             {
-                if (m_CurrentSeq <= 0 || m_CurrentSeq > DashboardCount)
-                    m_CurrentSeq = 1;
+                if (m_CurrentDashboardSeq <= 0 || m_CurrentDashboardSeq > DashboardCount)
+                    m_CurrentDashboardSeq = 1;
                 return _DashboardItems.Find(delegate(AGPDashboard Item)
                 {
-                    return Item.Seq == m_CurrentSeq;
+                    return Item.Seq == m_CurrentDashboardSeq;
                 });
             }
         }
@@ -3068,8 +3068,8 @@ namespace DORLERO
             });
             if (dsb != null)
             {
-                m_CurrentName = dsb.Name;
-                m_CurrentSeq = dsb.Seq;
+                m_CurrentDashboardName = dsb.Name;
+                m_CurrentDashboardSeq = dsb.Seq;
                 return dsb;
             }
             else
@@ -3082,8 +3082,8 @@ namespace DORLERO
             if (Index >= 1 && Index <= _DashboardItems.Count)
             {
                 AGPDashboard dsb = _DashboardItems.ElementAt(Index - 1);
-                m_CurrentName = dsb.Name;
-                m_CurrentSeq = dsb.Seq;
+                m_CurrentDashboardName = dsb.Name;
+                m_CurrentDashboardSeq = dsb.Seq;
                 return dsb;
             }
             else
@@ -3119,8 +3119,8 @@ namespace DORLERO
             AGPDashboard dsb = _DashboardItems.Find(delegate(AGPDashboard Itm) { return Itm.Seq == Index; });
             if (dsb != null)
             {
-                m_CurrentName = dsb.Name;
-                m_CurrentSeq = dsb.Seq;
+                m_CurrentDashboardName = dsb.Name;
+                m_CurrentDashboardSeq = dsb.Seq;
                 return dsb;
             }
             else
@@ -3177,8 +3177,8 @@ namespace DORLERO
             dbd.ChartHeight = ChartHeight;
             dbd.Seq = _DashboardItems.Count + 1;
             _DashboardItems.Add(dbd);
-            m_CurrentName = dbd.Name;
-            m_CurrentSeq = dbd.Seq;
+            m_CurrentDashboardName = dbd.Name;
+            m_CurrentDashboardSeq = dbd.Seq;
             return true;
         }
         private string DashboardExistWithDifferentCase(string Index)
@@ -3204,8 +3204,8 @@ namespace DORLERO
                  (OldName.ToLowerInvariant() != NewName.ToLowerInvariant() && !DashboardExist(NewName)))) {
                 AGPDashboard dbd = DashboardItem(OldName);
                 dbd.Name = NewName;
-                m_CurrentName = NewName;
-                m_CurrentSeq = dbd.Seq;
+                m_CurrentDashboardName = NewName;
+                m_CurrentDashboardSeq = dbd.Seq;
                 return true;
             } else {
                 return false;
@@ -3861,14 +3861,12 @@ namespace DORLERO
         /// </summary>
         public void ParseCustomSql()
         {
-            int dbMysql = 1;
             int db = AGPVars.CurrentDBMSType;
             if (db < 1 || db > 5)
                 db = 1; // dbAnsi
-            dbMysql = db;
             string sql = TblCustomSQL;
             SqlParser sp = new SqlParser();
-            if (sp.ParseSQL(sql, dbMysql))
+            if (sp.ParseSQL(sql, db))
             {
                 foreach (AGPField fld in _Fields) {
                     string srcName = string.Empty;

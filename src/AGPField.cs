@@ -4501,8 +4501,7 @@ namespace DORLERO
             FldUniqueIdx = sqlField.Unique;
             FldAutoIncrement = sqlField.AutoIncrement;
             FldAttribute = sqlField.AdoAttributes;
-            var FldDefaultValue = sqlField.Default;
-            FldDbDefault = Convert.ToString(FldDefaultValue);
+            FldDbDefault = Convert.ToString(sqlField.Default);
             FldDefault = common.GetDefaultValue(this);
             if (sqlField.NativeDataType == 247 || sqlField.NativeDataType == 248)
                 FldTagValues = sqlField.TagValues;

@@ -74,19 +74,19 @@ namespace DORLERO
                 {
                     object regValue = rsk.GetValue(regName);
                     Microsoft.Win32.RegistryValueKind regValueKind = rsk.GetValueKind(regName);
-                    PropertyInfo obj = this.GetType().GetProperty(regName);
-                    if (obj != null)
+                    PropertyInfo pi = this.GetType().GetProperty(regName);
+                    if (pi != null)
                     {
                         try
                         {
-                            if (obj.PropertyType == typeof(bool))
-                                obj.SetValue(this, Convert.ToBoolean(regValue), null);
-                            else if (obj.PropertyType == typeof(int))
-                                obj.SetValue(this, Convert.ToInt32(regValue), null);
-                            else if (obj.PropertyType == typeof(long))
-                                obj.SetValue(this, Convert.ToInt64(regValue), null);
+                            if (pi.PropertyType == typeof(bool))
+                                pi.SetValue(this, Convert.ToBoolean(regValue), null);
+                            else if (pi.PropertyType == typeof(int))
+                                pi.SetValue(this, Convert.ToInt32(regValue), null);
+                            else if (pi.PropertyType == typeof(long))
+                                pi.SetValue(this, Convert.ToInt64(regValue), null);
                             else
-                                obj.SetValue(this, regValue, null);
+                                pi.SetValue(this, regValue, null);
                         }
                         catch (Exception ex)
                         {
@@ -724,9 +724,9 @@ namespace DORLERO
         /// <include file="..\Includes\pmcharts.xml" path="*/member[@name='GetV']/*" />
         public object GetV(string Name)
         {
-            PropertyInfo obj = this.GetType().GetProperty(Name);
-            if (obj != null)
-                return obj.GetValue(this, null);
+            PropertyInfo pi = this.GetType().GetProperty(Name);
+            if (pi != null)
+                return pi.GetValue(this, null);
             else
                 return string.Empty;
         }
@@ -734,12 +734,12 @@ namespace DORLERO
         /// <include file="..\Includes\pmcharts.xml" path="*/member[@name='SetV']/*" />
         public bool SetV(string Name, object Value)
         {
-            PropertyInfo obj = this.GetType().GetProperty(Name);
-            if (obj != null)
+            PropertyInfo pi = this.GetType().GetProperty(Name);
+            if (pi != null)
             {
                 try
                 {
-                    obj.SetValue(this, Convert.ChangeType(Value, obj.PropertyType), null);
+                    pi.SetValue(this, Convert.ChangeType(Value, pi.PropertyType), null);
                     return true;
                 }
                 catch (Exception)

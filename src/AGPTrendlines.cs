@@ -308,15 +308,15 @@ namespace DORLERO
                 {
                     var regValue = regKeyTrendlne.GetValue(regName);
                     var regValueKind = regKeyTrendlne.GetValueKind(regName);
-                    PropertyInfo prog = this.GetType().GetProperty(regName);
-                    if (prog != null)
+                    PropertyInfo prop = this.GetType().GetProperty(regName);
+                    if (prop != null)
                     {
                         try
                         {
-                            if (prog.PropertyType == typeof(Boolean)) prog.SetValue(this, System.Convert.ToBoolean(regValue), null); // Bool
-                            else if (prog.PropertyType == typeof(Int32)) prog.SetValue(this, System.Convert.ToInt32(regValue), null); // Int
-                            else if (prog.PropertyType == typeof(Int64)) prog.SetValue(this, System.Convert.ToInt64(regValue), null); // Int
-                            else prog.SetValue(this, regValue, null); // string
+                            if (prop.PropertyType == typeof(Boolean)) prop.SetValue(this, System.Convert.ToBoolean(regValue), null); // Bool
+                            else if (prop.PropertyType == typeof(Int32)) prop.SetValue(this, System.Convert.ToInt32(regValue), null); // Int
+                            else if (prop.PropertyType == typeof(Int64)) prop.SetValue(this, System.Convert.ToInt64(regValue), null); // Int
+                            else prop.SetValue(this, regValue, null); // string
                         }
                         catch (Exception ex)
                         {

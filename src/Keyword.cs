@@ -19,11 +19,11 @@ namespace DORLERO
 			}
 		}
 		private Dictionary<string, AGKeyword> m_keyword = new Dictionary<string, AGKeyword>();
-		private Dictionary<string, AGKeyword> m_keyword2 = new Dictionary<string, AGKeyword>(StringComparer.OrdinalIgnoreCase);
+		private Dictionary<string, AGKeyword> m_keywordIgnoreCase = new Dictionary<string, AGKeyword>(StringComparer.OrdinalIgnoreCase);
 		public int Count { get { return m_keyword.Count; } }
 		public bool IsKeyword(string k, bool caseSensitive = false) 
 		{ 
-			return caseSensitive ? m_keyword.ContainsKey(k) : m_keyword2.ContainsKey(k);
+			return caseSensitive ? m_keyword.ContainsKey(k) : m_keywordIgnoreCase.ContainsKey(k);
 		}
 		public bool IsKeyword(string k, string lang) 
 		{
@@ -68,8 +68,8 @@ namespace DORLERO
 				string key = g.Keyword;
 				if (!m_keyword.ContainsKey(key))
 					m_keyword.Add(key, g);
-				if (!m_keyword2.ContainsKey(key))
-					m_keyword2.Add(key, g);
+				if (!m_keywordIgnoreCase.ContainsKey(key))
+					m_keywordIgnoreCase.Add(key, g);
 			}
 		}
 		private void LoadKeywordAttribute(XmlTextReader xtr, ref AGKeyword keyword)

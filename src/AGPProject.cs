@@ -45,10 +45,10 @@ namespace DORLERO
                 // check linked databases
                 if (!result && LinkDBs is not null)
                 {
-                    foreach (var DB in LinkDBs)
+                    foreach (var linkDb in LinkDBs)
                     {
-                        dbType = DB.DBType.ToUpperInvariant();
-                        dbDbms = DB.DBDBMSName.ToUpperInvariant();
+                        dbType = linkDb.DBType.ToUpperInvariant();
+                        dbDbms = linkDb.DBDBMSName.ToUpperInvariant();
                         result = dbType.Contains("MYSQL") || dbDbms.Contains("MYSQL");
                         if (result)
                             break;
@@ -3060,11 +3060,8 @@ namespace DORLERO
             if (ControlExist(Ctrl)) 
                 return false;
             
-            AGPControl TempCtrl = new AGPControl();
-            TempCtrl = Ctrl;
-            
             // Add to the list
-            Controls.Add(TempCtrl);
+            Controls.Add(Ctrl);
             return true;
         }
         internal bool DeleteControl(AGPControl Ctrl)

@@ -472,7 +472,7 @@ namespace DORLERO
 			foreach (PropertyInfo propertyInfo in properties)
 			{
 				bool copyProperty;
-				copyProperty = (!propertyInfo.Name.EndsWith("_Serialized") ? true : false);
+				copyProperty = !propertyInfo.Name.EndsWith("_Serialized");
 				if (copyProperty & bCheckException)
 				{
 					copyProperty = !AGPVars.FieldSyncExceptionList.Contains(propertyInfo.Name);

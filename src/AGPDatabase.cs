@@ -241,7 +241,7 @@ namespace DORLERO
             else if (Index is Int16 || Index is int)
             {
                 int i = Convert.ToInt32(Index);
-                return ((i < 1 || i > TableCount) ? false : true);
+                return i >= 1 && i <= TableCount;
             }
             return false;
         }

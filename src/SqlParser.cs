@@ -487,7 +487,7 @@ namespace DORLERO
 							SqlColumn info = new SqlColumn();
 							info.Expression = (el.SelectSingleNode("./ExprIsContext") as XmlElement)?.GetAttribute("value") ?? "";
 							XmlNodeList list = el.SelectNodes(".//ExprIsContext");
-							if (list != null && list.Count == 1 && (list[0] as XmlElement) is XmlElement elem1) {
+							if (list != null && list.Count == 1 && list[0] is XmlElement elem1) {
 								XmlElement elem2 = elem1.SelectSingleNode(".//QualifiedIdentifierContext/DotIdentifierContext") as XmlElement;
 								if (elem2 != null) {
 									info.Table = Dequote((elem2.SelectSingleNode("../IdentifierContext") as XmlElement)?.GetAttribute("value") ?? "");
@@ -510,7 +510,7 @@ namespace DORLERO
 							SqlColumn info = new SqlColumn();
 							info.Expression = (el.SelectSingleNode("./ExpressionContext") as XmlElement)?.GetAttribute("value") ?? "";
 							XmlNodeList list = el.SelectNodes("./ExpressionContext//ConcatenationContext");
-							if (list != null && list.Count == 1 && (list[0] as XmlElement) is XmlElement elem) {
+							if (list != null && list.Count == 1 && list[0] is XmlElement elem) {
 								var list1 = elem.SelectNodes(".//Id_expressionContext").Cast<XmlElement>().Reverse();
 								XmlElement id = list1.ElementAtOrDefault(0);
 								if (id != null)
@@ -535,7 +535,7 @@ namespace DORLERO
 							if (elem1 != null) {
 								info.Expression = elem1.GetAttribute("value");
 								XmlNodeList list = elem1.SelectNodes(".//A_expr_caretContext");
-								if (list != null && list.Count == 1 && (list[0] as XmlElement) is XmlElement elem2) {
+								if (list != null && list.Count == 1 && list[0] is XmlElement elem2) {
 									XmlElement elem3 = elem2.SelectSingleNode(".//IndirectionContext") as XmlElement;
 									if (elem3 != null) {
 										info.Table = Dequote((elem3.SelectSingleNode("..//IdentifierContext") as XmlElement)?.GetAttribute("value") ?? "");
